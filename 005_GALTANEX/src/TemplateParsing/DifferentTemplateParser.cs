@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using Ionic.Zip;
+using App.ZipArchive;
+using AppLogger;
+using GALTANEX.DeviceService.Exceptions;
+using GALTANEX.DeviceService.Model;
+using GALTANEX.DeviceService.TemplateResolution;
+using FileSystemHelpers;
+using IO = System.IO;
+
+namespace TemplateParsing
+{
+    /// <summary>
+    /// Reads and writes the "AP" parameter file inside a zipped .dtpl difference-template package.
+    /// </summary>
+    internal class DifferentTemplateParser : ITemplateResolver
+    {
+        private static readonly string apFileName = "AP";
+
+        public virtual DataTemplateBase GetDataTemplate(string templatePath, string appVersion="")
+        {
+           
+            if (string.IsNullOrEmpty(templatePath))
+            {
+                throw new ArgumentNullException("templatePath");
+            }
+
+            if (!IsDtplTemplate(templatePath))
+            {
+                throw new JALREVANConfigException(string.Format("{0} is not dtpl template.",templatePath));
+            }
+
+            if (!IO.File.Exists(templatePath))
+            {
+                throw new JALREVANConfigException(string.Format("{0} is not exist.",templatePath));
+            }
+
+            // Each call extracts into its own GUID-named folder under
+            // DifferentTemplate.FolderPath, so concurrent parses do not collide.
+            var taskName = Path.Combine(DifferentTemplate.FolderPath, Guid.NewGuid().ToString());
+            FileHelper.EnsureDirectory(taskName);
+            try
+            {
+                using (ZipFile zip = new ZipFile(templatePath))
+                {
+                    zip.ExtractAll(taskName, ExtractExistingFileAction.OverwriteSilently);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.LogError(string.Format("[ParseTemplate] Unzip {1} failed, Delete temp folder:{0}", taskName, templatePath));
+                // The partly extracted folder is removed before rethrowing, because the finally
+                // below only covers the later block.
+                FileHelper.DeleteDirectory(taskName, true);
+                throw new JALREVANConfigException(string.Format("UnZipFile {1} failed:{0}", ex.Message, templatePath));
+            }
+
+            try
+            {
+                var paths = IO.Directory.GetFiles(taskName).ToList();
+                if (paths == null || paths.Count==0)
+                {
+                    throw new JALREVANConfigException(string.Format("DTPL template:{0} is empty",templatePath));
+                }
+
+                // Only top-level files are searched, and the name is compared upper-cased, so "ap"
+                // or "Ap" with no extension also matches.
+                var apPath = paths.FirstOrDefault(x=> IO.Path.GetFileName(x).ToUpper().Equals(apFileName));
+                if (string.IsNullOrEmpty(apPath))
+                {
+                    throw new JALREVANConfigException(string.Format("Template:{0} not exist ap file:{1}",templatePath,apFileName));
+                }
+
+                DifferentTemplate diffTeam = new DifferentTemplate()
+                {
+                    DBParams = GALTANEX.DeviceService.Configs.APXmlData.GetDBParams(apPath)
+                };
+           
+                return diffTeam;
+           }
+           finally
+            {
+                // The temp folder is removed whether the AP file was read or an exception was
+                // thrown.
+                FileHelper.DeleteDirectory(taskName, true);
+            }
+        }
+
+        public virtual string FormatTemplateField(DataTemplateBase template, string versionCode, string templatePath, string deviceModelName)
+        {
+            if (template==null)
+            {
+                throw new ArgumentNullException("template");
+            }
+
+            if (string.IsNullOrEmpty(templatePath))
+            {
+                throw new ArgumentNullException("templatePath");
+            }
+
+            if (!IsDtplTemplate(templatePath))
+            {
+                throw new JALREVANConfigException(string.Format("{0} is not dtpl template.", templatePath));
+            }
+            var diffTemplate = template as DifferentTemplate;
+            if (diffTemplate == null)
+            {
+                return string.Empty;
+            }
+           
+            // The AP file is written to a fixed path under FolderPath, so two concurrent saves
+            // write the same file.
+            var apPath = Path.Combine(DifferentTemplate.FolderPath, apFileName);
+            GALTANEX.DeviceService.Configs.APXmlData.SaveApXmlData(diffTemplate.DBParams, apPath);
+            
+            // The package is rebuilt holding just the AP file.
+            ZipHelper.CreateZip(templatePath, new string[] { apPath });
+  
+            return templatePath;
+        }
+
+        private bool IsDtplTemplate(string templatePath)
+        {
+            // The extension comparison is case-sensitive.
+            return Path.GetExtension(templatePath).Equals(DifferentTemplate.DTPLFileExtension);
+        }
+       
+
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using GalaSoft.MvvmLight.Messaging;
+using JALREVAN.BizControls.RecorderBizControls;
+using JALREVAN.Controls.Controls;
+using JALREVAN.Language;
+using JALREVAN.Plug.RecorderSetting.ViewModel;
+
+namespace JALREVAN.Plug.RecorderSetting.UI.Views
+{
+    /// <summary>
+    /// BatchUserSettingView.xaml 的交互逻辑
+    /// </summary>
+    public partial class BatchUserSettingView : UserControl
+    {
+        public BatchUserSettingView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Checked can fire while InitializeComponent is still building the tree, before both named
+        /// views are assigned, so each one is null-checked.
+        /// </summary>
+        private void unWriteRadioBtn_Checked(object sender, RoutedEventArgs e)
+        {
+            if (this.UnWriteView != null)
+            {
+                this.UnWriteView.Visibility = Visibility.Visible;
+            }
+            if (this.WritedView != null)
+            {
+                this.WritedView.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        private void WriteRadioBtn_Checked(object sender, RoutedEventArgs e)
+        {
+            if (this.UnWriteView != null)
+            {
+                this.UnWriteView.Visibility = Visibility.Collapsed;
+            }
+            if (this.WritedView != null)
+            {
+                this.WritedView.Visibility = Visibility.Visible;
+            }
+        }
+
+        /// <summary>
+        /// Pages hold five users each, so page 2 shows items 6 to 10. The counter i numbers items
+        /// in the order the filter is asked about them, starting at 1.
+        /// </summary>
+        private void DataPagerControl_PageChanged_1(object sender, EventArgs e)
+        {
+            var curPaper = sender as DataPagerControl;
+            int rangeMinNo = 5 * (curPaper.CurrentPage - 1) + 1;
+            int rangeMaxNo = 5 * (curPaper.CurrentPage);
+            System.ComponentModel.ICollectionView view = CollectionViewSource.GetDefaultView(this.unWritedUserList.ItemsSource);
+            int i = 1;
+            view.Filter = delegate(object obj)
+            {
+                if (i >= rangeMinNo && i <= rangeMaxNo)
+                {
+                    i++;
+                    return true;
+                }
+                else
+                {
+                    i++;
+                    return false;
+                }
+            };
+        }
+
+        /// <summary>
+        /// Uses the same five-per-page filter as above, applied to the written users list.
+        /// </summary>
+        private void DataPagerControl_PageChanged_2(object sender, EventArgs e)
+        {
+            var curPaper = sender as DataPagerControl;
+            int rangeMinNo = 5 * (curPaper.CurrentPage - 1) + 1;
+            int rangeMaxNo = 5 * (curPaper.CurrentPage);
+            System.ComponentModel.ICollectionView view = CollectionViewSource.GetDefaultView(this.writedUserList.ItemsSource);
+            int i = 1;
+            view.Filter = delegate(object obj)
+            {
+                if (i >= rangeMinNo && i <= rangeMaxNo)
+                {
+                    i++;
+                    return true;
+                }
+                else
+                {
+                    i++;
+                    return false;
+                }
+            };
+        }
+    }
+}

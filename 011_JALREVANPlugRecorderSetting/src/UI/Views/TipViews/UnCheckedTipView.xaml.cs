@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace JALREVAN.Plug.RecorderSetting.UI.Views.TipViews
+{
+    /// <summary>
+    /// UnCheckedTipView.xaml 的交互逻辑
+    /// </summary>
+    public partial class UnCheckedTipView : UserControl
+    {
+        /// <summary>
+        /// Content is defined entirely in XAML, and no messages are registered here.
+        /// </summary>
+        public UnCheckedTipView()
+        {
+            InitializeComponent();
+        }
+    }
+}
