@@ -15,7 +15,7 @@ namespace JALREVAN.Controls.Controls
     {
         public static readonly DependencyProperty IsAutoSetTimeProperty = DependencyProperty.Register("IsAutoSetTime", typeof(bool), typeof(TimeTypeUserControl), new PropertyMetadata());
         public static readonly DependencyProperty DefaultValueProperty = DependencyProperty.Register("DefaultValue", typeof(DateTime), typeof(TimeTypeUserControl), new PropertyMetadata());
-        public static readonly DependencyProperty DateTimeProperty = DependencyProperty.Register("Value", typeof(DateTime), typeof(TimeTypeUserControl), new PropertyMetadata(null));
+        public static readonly DependencyProperty DateTimeProperty = DependencyProperty.Register("Value", typeof(DateTime), typeof(TimeTypeUserControl), new PropertyMetadata());
         /// <summary>
         /// A System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread.
         /// </summary>
