@@ -31,7 +31,7 @@ namespace SyvaZa
         public bool IsNew;// 重复插拔,保持原有打开状态 
     }
 
-    public class CPortUsbManagerClr : IDisposable
+    public partial class CPortUsbManagerClr : IDisposable
     {
         protected UsbLinkHandler m_linkHander;
 
@@ -70,7 +70,7 @@ namespace SyvaZa
         */
         public unsafe bool GetHubPortBySN(std.Buffer* sn, sbyte* hubPortName, int hubPortNameLen)
         {
-            return Module1.GetHubPortBySerialNum(sn, hubPortName, hubPortNameLen);
+            return Module1.GetHubPortName((std.ff*)sn, hubPortName, hubPortNameLen);
         }
 
         /// <summary>

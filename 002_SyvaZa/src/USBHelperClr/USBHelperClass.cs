@@ -2,7 +2,7 @@ using System;
 
 namespace USBHelperClr
 {
-    public class USBHelperClass : IDisposable
+    public partial class USBHelperClass : IDisposable
     {
         public USBHelperClass()
         {
