@@ -14,6 +14,9 @@ using yyZRprGY8I5lRBcqjblB;
 
 namespace BwcGathering
 {
+    // Aliased here: GALTANEX.DeviceService holds a namespace of the same name.
+    using AppLogger = Logging.AppLogger;
+
     internal abstract class GatherTaskBase
     {
         #region private field
@@ -288,7 +291,7 @@ namespace BwcGathering
                     // A non-zero return from the callback means the receiver rejected the file.
                     // The item is marked ReportToIDSFailed and the whole loop stops, because the
                     // callback is the only channel for results.
-                    int num2 = this.ReportResult(new GatherDataResult((double)num / (double)count, item.SourcePath(), null));
+                    int num2 = this.ReportResult(new GatherDataResult((double)num / (double)count, item.RealDestPath, null));
                     if (num2 != 0)
                     {
                         this.AddFailedFile(item);
@@ -362,7 +365,7 @@ namespace BwcGathering
                     {
                         // Only fully gathered companions are reported, using the parent's progress
                         // value.
-                        flag = this.ReportResult(new GatherDataResult(progress, item.SourcePath(), null)) == 0;
+                        flag = this.ReportResult(new GatherDataResult(progress, item.RealDestPath, null)) == 0;
                     }
 
                     if (!flag)

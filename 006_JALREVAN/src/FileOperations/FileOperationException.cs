@@ -1,5 +1,6 @@
 using System;
 using JsonSerialization;
+using zJne4lGSZs8foISJpy2r;
 
 namespace FileOperations
 {
@@ -15,7 +16,7 @@ namespace FileOperations
         private const int ErrorFileCorrupt = 1392;
 
         /// <summary>
-        /// Tells copy from delete when choosing the status code; any value other than CopyFile is
+        /// Tells copy from delete when choosing the status code; any value other than Copy is
         /// treated as delete.
         /// </summary>
         private DeviceContext _actionType;
@@ -79,7 +80,7 @@ namespace FileOperations
             }
             else if (GetStatusCode() == ErrorAccessDenied)
             {
-                if (GetOperation() == DeviceContext.CopyFile)
+                if (GetOperation() == DeviceContext.Copy)
                 {
                     // Access denied is split by operation: copy maps to CopyFileNoAuthority,
                     // anything else to DeleteFileNoAuthority.
@@ -147,7 +148,7 @@ namespace FileOperations
             else
             {
                 //copy
-                if (GetOperation() == DeviceContext.CopyFile)
+                if (GetOperation() == DeviceContext.Copy)
                 {
                     JALREVAN.WsJalrevanG10.Exceptions.MsgCode msg = new JALREVAN.WsJalrevanG10.Exceptions.MsgCode();
                     msg.msgcode = JALREVAN.StructInfo.TaskExecutedStatusCodes.CopyFileIOError.ToString();

@@ -1,4 +1,5 @@
 using log4net;
+using log4net.Core;
 
 namespace Logging
 {
@@ -22,6 +23,15 @@ namespace Logging
             // Debug output is gated on the Info level, so it is attempted whenever Info is enabled
             // and is then filtered by log4net's own Debug check.
             if (_logger.IsInfoEnabled) _logger.Debug(message);
+        }
+
+        /// <summary>
+        /// 逐步跟踪日志: log4net's Trace level, below Debug
+        /// </summary>
+        /// <param name="message">出错信息</param>
+        public static void LogTrace(string message)
+        {
+            if (_logger.Logger.IsEnabledFor(Level.Trace)) _logger.Logger.Log(typeof(AppLogger), Level.Trace, message, null);
         }
 
         /// <summary>

@@ -52,13 +52,12 @@ namespace UsbFileHandling {
         /// </summary>
         /// <param name="task"></param>
         public virtual GatherFileState CopyFile(GatherItem task) {
-            string exceptionMsg = string.Empty;
+            string realDestPath = string.Empty;
             string localFileFullName = GetTargetPath(task);
-            GatherFileState sta = FileOperateEx.CopyFileFromUSBDisk(GetRootPath(), task.Detail, localFileFullName, task.Paths, ref exceptionMsg);
+            GatherFileState sta = FileOperateEx.CopyFileFromUSBDisk(GetRootPath(), task.Detail, localFileFullName, task.Paths, ref realDestPath);
 
-            // The error text is always overwritten, so it is empty after a copy that reported no
-            // error.
-            task.ErrorMessage = exceptionMsg;
+            // The full host path the copy went to; it is what the host is told for this file.
+            task.RealDestPath = realDestPath;
             return sta;
         }
 

@@ -25,6 +25,10 @@ using JALREVAN.WsJalrevanG10.Commom;
 
 namespace JALREVAN.WsJalrevanService
 {
+    // Aliased here: GALTANEX.DeviceService holds a namespace AppLogger and a DiskHelper of its own.
+    using AppLogger = Logging.AppLogger;
+    using DiskHelper = JALREVAN.WsJalrevanG10.Commom.DiskHelper;
+
     /// <summary>
     /// 通信服务入口
     /// </summary>
@@ -204,7 +208,7 @@ namespace JALREVAN.WsJalrevanService
                 if (device.DeviceMode == DeviceMode.DiskMode)
                 {
                     // 如果设备处于编程模式，直接是写U盘
-                    var diskDrive = device.DiskVolume;
+                    var diskDrive = device.DiskVolumePhysicalPath;
                     if (string.IsNullOrEmpty(diskDrive))
                     {
                         AppLogger.LogError(
@@ -215,9 +219,9 @@ namespace JALREVAN.WsJalrevanService
 
                     try
                     {
-                        FileOperateEx.DeleteFileExWithoutException(diskDrive, filePath);
-                        FileOperateEx.DeleteFileExWithoutException(diskDrive, filePath + ".bak");
                         var fileName = Path.GetFileName(filePath);
+                        FileOperateEx.DeleteFileExWithoutException(diskDrive, fileName);
+                        FileOperateEx.DeleteFileExWithoutException(diskDrive, fileName + ".bak");
                         var sucessed = FileOperateEx.CopyDataToUSBDisk(diskDrive, filePath, fileName);
                         if (sucessed)
                         {
@@ -1414,10 +1418,8 @@ namespace JALREVAN.WsJalrevanService
                                     Thread.Sleep(1000);
                                 }
 
-                                // This check reads DiskVolume, while the wait above polls
-                                // DiskVolumePhysicalPath. Collection then continues only if
-                                // DiskVolume is set.
-                                if (device == null || string.IsNullOrWhiteSpace(device.DiskVolume))
+                                // Collection continues only once the volume path is known.
+                                if (device == null || string.IsNullOrWhiteSpace(device.DiskVolumePhysicalPath))
                                 {
                                     AppLogger.LogError(
                                         $"[SetTaskGaInfo] device:{GetDeviceLogStr(pTaskInfo.TEI)} switch to disk mode failed.");
@@ -3039,9 +3041,11 @@ namespace JALREVAN.WsJalrevanService
                 // same way for template push and pre-collection.
                 GatherFlashProgress(pTaskInfo.TEI, 3, 0);
 
-                // The package keeps its own file name on the device volume. The meaning of the
-                // remaining arguments is defined by FileOperateEx.
-                if (FileOperateEx.CopyDataToUSBDisk(strDiskDrive, new string[] {strSourceFile}, "", null, onProgress, false))
+                // The package keeps its own file name on the device volume. CopyDataToUSBDisk takes
+                // folders, so the package's folder is given and filtered to the package itself.
+                string strSourceDir = Path.GetDirectoryName(Path.GetFullPath(strSourceFile));
+                Func<string, bool> isPackage = f => string.Equals(Path.GetFullPath(f), Path.GetFullPath(strSourceFile), StringComparison.OrdinalIgnoreCase);
+                if (FileOperateEx.CopyDataToUSBDisk(strDiskDrive, new string[] {strSourceDir}, "", isPackage, onProgress, false))
                 {
                     AppLogger.LogInfo(
                         $"[CopyFirmwarePackage] Device:{GetDeviceLogStr(pTaskInfo.TEI)} upgrade firmware package success.");

@@ -4,6 +4,9 @@ using Logging;
 
 namespace JALREVAN.WsJalrevanG10.Commom
 {
+    // Aliased here: GALTANEX.DeviceService holds a namespace of the same name.
+    using AppLogger = Logging.AppLogger;
+
     /// <summary>
     /// 硬盘辅助类
     /// </summary>

@@ -3,6 +3,9 @@ using Logging;
 
 namespace JALREVAN.WsJalrevanG10.Commom
 {
+    // Aliased here: GALTANEX.DeviceService holds a namespace of the same name.
+    using AppLogger = Logging.AppLogger;
+
     public class GatherPort
     {
         /// <summary>

@@ -7,6 +7,9 @@ using System.Threading;
 
 namespace JALREVAN.WsJalrevanG10.Commom
 {
+    // Aliased here: GALTANEX.DeviceService holds a namespace of the same name.
+    using AppLogger = Logging.AppLogger;
+
     public class GatherPortManager
     {
         private static readonly object mapLock = new object();

@@ -11,6 +11,9 @@ using Logging;
 
 namespace JALREVAN.WsJalrevanG10.Commom
 {
+    // Aliased here: GALTANEX.DeviceService holds a namespace of the same name.
+    using AppLogger = Logging.AppLogger;
+
     public class GatherTask : ITaskOperate
     {
         private Task _task;
@@ -169,7 +172,7 @@ namespace JALREVAN.WsJalrevanG10.Commom
                     // The disk was ready but the copy failed. If the drive letter still exists,
                     // writing failed; if it is gone, the user unplugged the device, which is
                     // reported as a finished task at 100.
-                    if (DiskHelper.DiskDriveExists(DiskDrive))
+                    if (GALTANEX.DeviceService.Extensions.DiskHelper.DiskDriveExists(DiskDrive))
                     {
                         taskcode = TaskStateCodes.TaskExecutedFailure;
                         processs = 0;

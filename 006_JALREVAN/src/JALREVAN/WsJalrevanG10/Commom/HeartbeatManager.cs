@@ -9,6 +9,9 @@ using System.Threading.Tasks;
 
 namespace JALREVAN.WsJalrevanG10.Commom
 {
+    // Aliased here: GALTANEX.DeviceService holds a namespace of the same name.
+    using AppLogger = Logging.AppLogger;
+
     /// <summary>
     /// the heartbeat manager
     /// </summary>
