@@ -9,6 +9,7 @@ using GALTANEX.DeviceService.Model;
 using GALTANEX.DeviceService.Model.Authority;
 using TemplateMapping;
 using TemplateHost;
+using CommandCodes = GALTANEX.DeviceService.Configs.CommandCodes;
 
 namespace AppConfigHolder
 {

@@ -1,7 +1,8 @@
 using GALTANEX.DeviceService.Configs;
 using GALTANEX.DeviceService.Model;
 using System.Linq;
-using cA1VxoHisv7X5Ze2IBt;
+using AppConfigHolder;
+using CommandCodes = GALTANEX.DeviceService.Configs.CommandCodes;
 
 namespace CommandCodeCache
 {
@@ -52,7 +53,7 @@ namespace CommandCodeCache
             // later changes are not picked up.
             if (codesConfig == null || codesConfig.Codes == null || codesConfig.Codes.Count == 0)
             {
-                codesConfig = ConfigManager.LoadCommandCodes();
+                codesConfig = ConfigHelper.LoadCommandCodes();
             }
         }
 

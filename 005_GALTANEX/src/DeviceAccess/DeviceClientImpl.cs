@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using GALTANEX.DeviceSDK.SDKs;
+using EncodingType = GALTANEX.DeviceSDK.Models.EncodingType;
 
 namespace DeviceAccess
 {
@@ -230,7 +231,7 @@ namespace DeviceAccess
 
                 if (!string.IsNullOrEmpty(userInfo.Level))
                 {
-                    A12API.WriteDeviceDetail(this.DeviceIdentity, CommandCodes.PC_OPERATOR_CODE_GET_POLICE_RANK, userInfo.Level, EncodingType.UTF16, 0);
+                    A12API.WriteDeviceDetail(this.DeviceIdentity, CommandCodes.PC_OPERATOR_CODE_SET_POLICE_RANK, userInfo.Level, EncodingType.UTF16, 0);
                 }
 
 

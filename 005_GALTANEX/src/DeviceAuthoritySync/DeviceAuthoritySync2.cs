@@ -31,7 +31,7 @@ namespace DeviceAuthoritySync
             // catalogue has no effect until the list is emptied.
             if (this.authorities == null || this.authorities.Count == 0)
             {
-                DeviceModelConfig deviceConfigs = AppConfigHolder.ConfigLoader.GetDeviceModelConfig();
+                DeviceModelConfig deviceConfigs = AppConfigHolder.ConfigHelper.GetDeviceModelConfig();
 
                 if (deviceConfigs == null || deviceConfigs.DeviceSeries.Count == 0) return;
 
@@ -61,7 +61,7 @@ namespace DeviceAuthoritySync
                             // The settings are looked up by series name and version alone, so
                             // every model in the series gets settings from the same lookup. Each
                             // model gets its own loaded object with its own model number.
-                            var authority=AppConfigHolder.ConfigLoader.LoadParamAuthorities(serie.Name, configVersion);
+                            var authority=AppConfigHolder.ConfigHelper.LoadParamAuthorities(serie.Name, configVersion);
 
                             if (authority == null) return;
 

@@ -1650,24 +1650,24 @@ namespace DeviceMonitor
         /// </summary>
         private void InitScanTimeInterval()
         {
-            if (string.IsNullOrEmpty(GetConfigValue("BusyScanTimeInterval")))
+            if (string.IsNullOrEmpty(GetConfigValue("FreeScanTimeInterval")))
             {
                 FreeScanTimeInterval = 500;
             }
             else
             {
-                FreeScanTimeInterval = int.Parse(GetConfigValue("BusyScanTimeInterval"));
+                FreeScanTimeInterval = int.Parse(GetConfigValue("FreeScanTimeInterval"));
             }
 
-            if (string.IsNullOrEmpty(GetConfigValue("FreeScanTimeInterval")))
+            if (string.IsNullOrEmpty(GetConfigValue("BusyScanTimeInterval")))
             {
                 BusyScanTimeInterval = 2000;
             }
             else
             {
-                BusyScanTimeInterval = int.Parse(GetConfigValue("FreeScanTimeInterval"));
+                BusyScanTimeInterval = int.Parse(GetConfigValue("BusyScanTimeInterval"));
             }
-            LogHelper.LogInfo(String.Format("[InitScanTimeInterval]BusyScanTimeInterval:{0},FreeScanTimeInterval:{1}", FreeScanTimeInterval.ToString(), BusyScanTimeInterval.ToString()));
+            LogHelper.LogInfo(String.Format("[InitScanTimeInterval]BusyScanTimeInterval:{0},FreeScanTimeInterval:{1}", BusyScanTimeInterval.ToString(), FreeScanTimeInterval.ToString()));
         }
 
         /// <summary>

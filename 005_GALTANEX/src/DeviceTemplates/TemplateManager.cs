@@ -373,7 +373,7 @@ namespace DeviceTemplates
             }
 
             // 加载模板
-            tup.models = AppConfigHolder.TemplateConfigStore.GetTemplates(deviceSerie.Name, tup.configVersion);
+            tup.models = AppConfigHolder.ConfigHelper.GetTemplates(deviceSerie.Name, tup.configVersion);
             // 如果为空或无数据，返回
             if (tup.models == null || tup.models.Count == 0)
             {
@@ -421,7 +421,7 @@ namespace DeviceTemplates
             }
 
             // 加载模板数据
-            tup.templateData = AppConfigHolder.TemplateConfigStore.LoadTemplateData(deviceSerie.Name, tup.configVersion);
+            tup.templateData = AppConfigHolder.ConfigHelper.LoadTemplateData(deviceSerie.Name, tup.configVersion);
             // 如果为空，返回
             if (tup.templateData == null)
             {
@@ -471,7 +471,7 @@ namespace DeviceTemplates
         {
             // The constructor depends on this. A missing config or one with no series throws, so
             // the singleton is never built without series.
-            deviceModelConfig = AppConfigHolder.TemplateConfigStore.GetDeviceModelConfig();
+            deviceModelConfig = AppConfigHolder.ConfigHelper.GetDeviceModelConfig();
             if (deviceModelConfig == null || deviceModelConfig.DeviceSeries == null || deviceModelConfig.DeviceSeries.Count == 0)
             {
                 throw new JALREVANConfigException("load device model config failed");
@@ -714,7 +714,7 @@ namespace DeviceTemplates
         {
             var query = new ModelNumberQuery();
             query.modelNumber = modelNumber;
-            DeviceModelConfig deviceModelConfig = AppConfigHolder.TemplateConfigStore.GetDeviceModelConfig();
+            DeviceModelConfig deviceModelConfig = AppConfigHolder.ConfigHelper.GetDeviceModelConfig();
             if (deviceModelConfig == null || deviceModelConfig.DeviceSeries.Count == 0)
             {
                 return string.Empty;
@@ -743,7 +743,7 @@ namespace DeviceTemplates
         {
             var lookup = new ModelNumberLookup();
             lookup.modelNumber = modelNumber;
-            DeviceModelConfig deviceModelConfig = AppConfigHolder.TemplateConfigStore.GetDeviceModelConfig();
+            DeviceModelConfig deviceModelConfig = AppConfigHolder.ConfigHelper.GetDeviceModelConfig();
             if (deviceModelConfig == null || deviceModelConfig.DeviceSeries.Count == 0)
             {
                 return string.Empty;
@@ -945,7 +945,7 @@ namespace DeviceTemplates
                 // The matched model's ConfigurationVersion is overwritten on every pass, so after
                 // ForEach it holds the last version in the series list.
                 matchedModel.ConfigurationVersion = tup.configVersion;
-                tup.templates = AppConfigHolder.TemplateConfigStore.GetTemplates(series.Name, tup.configVersion);
+                tup.templates = AppConfigHolder.ConfigHelper.GetTemplates(series.Name, tup.configVersion);
                 if (tup.templates == null || tup.templates.Count == 0)
                 {
                     return;
@@ -1018,7 +1018,7 @@ namespace DeviceTemplates
                 // As in the template pass, the matched model keeps only the last configuration
                 // version it was given.
                 matchedModel.ConfigurationVersion = tup.configVersion;
-                tup.templateData = AppConfigHolder.TemplateConfigStore.LoadTemplateData(series.Name, tup.configVersion);
+                tup.templateData = AppConfigHolder.ConfigHelper.LoadTemplateData(series.Name, tup.configVersion);
                 if (tup.templateData == null)
                 {
                     return;

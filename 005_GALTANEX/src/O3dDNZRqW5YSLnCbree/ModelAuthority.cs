@@ -114,7 +114,7 @@ namespace O3dDNZRqW5YSLnCbree
 
             // Codes are stored as hex text, so "0A" yields 10; a non-hex or null code throws
             // instead of returning zero.
-            return operationType == OperationType.Read ?
+            return operationType == OperationType.ReadData ?
                 int.Parse(per.ReadCode, System.Globalization.NumberStyles.HexNumber) :
                 int.Parse(per.WriteCode, System.Globalization.NumberStyles.HexNumber);
         }
@@ -122,7 +122,7 @@ namespace O3dDNZRqW5YSLnCbree
         private ParamAuthority GetParamAuthority(string modelNumber, string configurationVersion, int paramId, OperationType operation)
         {
             // 符合权限码
-            ParamAuthorities paramAuthorities = _authorityManager.GetAuthorities(modelNumber, configurationVersion);
+            ParamAuthorities paramAuthorities = _authorityManager.GetParamAuthorities(modelNumber, configurationVersion);
             // A null table set and an empty one are treated alike, meaning nothing is allowed.
             if (paramAuthorities == null || paramAuthorities.ParamAuthorityCollection.Count == 0)
             {

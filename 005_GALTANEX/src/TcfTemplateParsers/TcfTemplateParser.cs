@@ -113,7 +113,7 @@ namespace TcfTemplateParsers
             if (template == null)
                 throw new ArgumentNullException("template");
 
-            if (string.IsNullOrEmpty("templatePath"))
+            if (string.IsNullOrEmpty(templatePath))
                 throw new ArgumentNullException("templatePath");
 
             // The extension check runs only on save here; the base save does not check for tpl.

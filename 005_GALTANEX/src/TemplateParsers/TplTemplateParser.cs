@@ -184,7 +184,7 @@ namespace TemplateParsers
             if (template == null)
                 throw new ArgumentNullException("template");
 
-            if (string.IsNullOrEmpty("templatePath"))
+            if (string.IsNullOrEmpty(templatePath))
                 throw new ArgumentNullException("templatePath");
 
             var jalrevanTemplate = template as CommonTemplate;

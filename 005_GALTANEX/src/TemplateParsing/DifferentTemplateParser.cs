@@ -53,7 +53,7 @@ namespace TemplateParsing
                 LogHelper.LogError(string.Format("[ParseTemplate] Unzip {1} failed, Delete temp folder:{0}", taskName, templatePath));
                 // The partly extracted folder is removed before rethrowing, because the finally
                 // below only covers the later block.
-                FileHelper.DeleteDirectory(taskName, true);
+                FileHelper.DeleteFolder(taskName, true);
                 throw new JALREVANConfigException(string.Format("UnZipFile {1} failed:{0}", ex.Message, templatePath));
             }
 
@@ -84,8 +84,17 @@ namespace TemplateParsing
             {
                 // The temp folder is removed whether the AP file was read or an exception was
                 // thrown.
-                FileHelper.DeleteDirectory(taskName, true);
+                FileHelper.DeleteFolder(taskName, true);
             }
+        }
+
+        /// <summary>
+        /// Loading from a template model is not supported.
+        /// </summary>
+        public virtual DataTemplateBase GetDataTemplate(Template template)
+        {
+            // This format can only be read from a file path.
+            throw new NotSupportedException();
         }
 
         public virtual string FormatTemplateField(DataTemplateBase template, string versionCode, string templatePath, string deviceModelName)

@@ -117,6 +117,27 @@ namespace App.DeviceStorage
             serializer.InitToDocument(filePath, serialization);
         }
 
+        /// <summary>
+        /// Pairs the SN with its current volume label: records kept for the SN under another label
+        /// are removed, so a lookup by SN finds the record SaveDevice writes next.
+        /// </summary>
+        internal static void SaveVolumeLabel(string sn, string volumeLabel)
+        {
+            if (string.IsNullOrEmpty(sn) || !Directory.Exists(GetStorageDirectory()))
+            {
+                return;
+            }
+
+            foreach (var file in Directory.GetFiles(GetStorageDirectory()))
+            {
+                var nameTuple = ParseDeviceFileName(file);
+                if (nameTuple != null && sn.Equals(nameTuple.Item1) && !nameTuple.Item2.Equals(volumeLabel))
+                {
+                    DeleteDevice(sn, nameTuple.Item2);
+                }
+            }
+        }
+
         internal static void DeleteDevice(string sn, string volumeLabel)
         {
             if (string.IsNullOrEmpty(sn))

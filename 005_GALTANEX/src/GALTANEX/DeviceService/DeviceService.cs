@@ -1,7 +1,6 @@
 using GALTANEX.DeviceService.Exceptions;
 using GALTANEX.DeviceService.Model;
 using GALTANEX.DeviceService.Model.Authority;
-using GALTANEX.DeviceService.Model.Command;
 using GALTANEX.DeviceSDK.Models;
 using App.DeviceStorage;
 using AppLogger;
@@ -33,7 +32,7 @@ namespace GALTANEX.DeviceService
         private bool isCanShowFaceIdentifyUI;
 
         private DeviceManager scanner = null;
-        private PermissionVerificationManager authoritation = null;
+        private ModelAuthority authoritation = null;
 
 
         /// <summary>
@@ -129,11 +128,11 @@ namespace GALTANEX.DeviceService
             try
             {
                 scanner = new DeviceManager();
-                scanner.RegisterUsbLinkChanged(this.DeviceManager_UsbLinkEvent);
-                scanner.RegisterUsbLinkError(this.DeviceManager_UsbLinkedErrorEvent);
-                scanner.RegisterPreReportUsbLinked(this.DeviceManager_PreReportUsbLinkedEvent);
-                scanner.StartScan();
-                // The flag is set only after StartScan succeeds. A failed attempt leaves it false
+                scanner.DeviceLinkChanged += this.DeviceManager_UsbLinkEvent;
+                scanner.UsbLinkError += this.DeviceManager_UsbLinkedErrorEvent;
+                scanner.UsbLinkedPreReport += this.DeviceManager_PreReportUsbLinkedEvent;
+                scanner.Start();
+                // The flag is set only after Start succeeds. A failed attempt leaves it false
                 // and can be retried, but creates a new DeviceManager each time.
                 isScanServiceRegisted = true;
             }
@@ -156,10 +155,10 @@ namespace GALTANEX.DeviceService
             try
             {
                 scanner = new DeviceManager(adminPassword);
-                scanner.RegisterUsbLinkChanged(this.DeviceManager_UsbLinkEvent);
-                scanner.RegisterUsbLinkError(this.DeviceManager_UsbLinkedErrorEvent);
-                scanner.RegisterPreReportUsbLinked(this.DeviceManager_PreReportUsbLinkedEvent);
-                scanner.StartScan();
+                scanner.DeviceLinkChanged += this.DeviceManager_UsbLinkEvent;
+                scanner.UsbLinkError += this.DeviceManager_UsbLinkedErrorEvent;
+                scanner.UsbLinkedPreReport += this.DeviceManager_PreReportUsbLinkedEvent;
+                scanner.Start();
                 isScanServiceRegisted = true;
             }
             catch (Exception exc)
@@ -182,7 +181,7 @@ namespace GALTANEX.DeviceService
             }
             // The field is replaced before Refresh. If Refresh throws, the new, unrefreshed
             // manager stays in place while isAuthoToken keeps its earlier value.
-            authoritation = new PermissionVerificationManager(userType);
+            authoritation = new ModelAuthority(userType);
             try
             {
                 authoritation.Refresh();
@@ -263,7 +262,7 @@ namespace GALTANEX.DeviceService
                 throw new ArgumentNullException("password");
             // Throws NullReferenceException if the scan service has not been registered yet,
             // because scanner is still null.
-            scanner.SetSDKPassword(password);
+            scanner.SdkPassword = password;
             return true;
         }
 
@@ -326,7 +325,7 @@ namespace GALTANEX.DeviceService
             CheckSn(sn);
             CheckServiceRegistered();
 
-            Device device = this.scanner.FindDeviceBySerialNumber(sn);
+            Device device = this.scanner.GetDeviceBySN(sn);
             CheckDeviceFound(device);
 
             return device;
@@ -344,7 +343,7 @@ namespace GALTANEX.DeviceService
 
             // Unlike FindDevice, returns null for a serial number that is not connected instead of
             // throwing.
-            Device device = this.scanner.FindDeviceBySerialNumber(sn);
+            Device device = this.scanner.GetDeviceBySN(sn);
             return device;
         }
         ///<summary>
@@ -381,7 +380,7 @@ namespace GALTANEX.DeviceService
         {
             this.Login(sn, password, authoritation.GetUserType());
             var device = this.FindDevice(sn);
-            device.SetZFYUserInfo(zfyInfo);
+            device.SetZFYInfo(zfyInfo);
         }
 
         /// <summary>
@@ -392,7 +391,7 @@ namespace GALTANEX.DeviceService
         {
             CheckServiceRegistered();
 
-            return this.scanner.FindDevices();
+            return this.scanner.GetDevices();
         }
         /// <summary>
         /// Logins the specified sn.
@@ -503,11 +502,11 @@ namespace GALTANEX.DeviceService
             {
                 // Log-in is needed only while the device is in normal mode. In any other mode the
                 // method goes straight to waiting for the drive.
-                if (device.DeviceMode == DeviceMode.Normal)
+                if (device.DeviceMode == DeviceMode.SettingMode)
                 {
                     this.Login(sn, password, authoritation.GetUserType());
                 }
-                string temp = device.Guid;
+                string temp = device.Guid.ToString();
                 // The volume label and device record are stored before the wait, because the
                 // device may leave the scanner's list while it switches to disk mode.
                 DeviceStore.SaveVolumeLabel(device.SN, device.VolumeLabel);
@@ -561,11 +560,11 @@ namespace GALTANEX.DeviceService
 
             try
             {
-                if (device.DeviceMode == DeviceMode.Normal)
+                if (device.DeviceMode == DeviceMode.SettingMode)
                 {
                     this.Login(sn, password, authoritation.GetUserType());
                 }
-                string temp = device.Guid;
+                string temp = device.Guid.ToString();
                 DeviceStore.SaveVolumeLabel(device.SN, device.VolumeLabel);
                 DeviceStore.SaveDevice(device);
                 // Identical to GetDiskDriveAsync except for the second argument passed to
@@ -633,7 +632,7 @@ namespace GALTANEX.DeviceService
             {
                 Login(sn, password, authoritation.GetUserType());
 
-                string guid = oldDevice.Guid;
+                string guid = oldDevice.Guid.ToString();
                 DeviceStore.SaveVolumeLabel(oldDevice.SN, oldDevice.VolumeLabel);
                 DeviceStore.SaveDevice(oldDevice);
                 
@@ -720,7 +719,7 @@ namespace GALTANEX.DeviceService
             this.CheckServiceRegistered();
             Device device = this.FindDevice(sn);
             this.CheckDeviceFound(device);
-            return device.SwitchDiskToSetting();
+            return device.SendSwitchDiskModeToSettingModeCommand();
         }
 
         /// <summary>
@@ -890,7 +889,7 @@ namespace GALTANEX.DeviceService
             this.CheckSn(sn);
             this.CheckServiceRegistered();
             Device device = this.FindDevice(sn);
-            return device.PushBootLogo(logoPath);
+            return device.WriteCommonData(logoPath);
         }
 
         /// <summary>
@@ -1123,7 +1122,7 @@ namespace GALTANEX.DeviceService
             this.CheckSn(sn);
             this.CheckServiceRegistered();
             Device device = this.FindDevice(sn);
-            return device.GetControlPlatformType();
+            return device.GetDeviceMode();
         }
 
         /// <summary>
@@ -1459,7 +1458,7 @@ namespace GALTANEX.DeviceService
             Device device = this.FindDevice(sn);
             this.CheckDeviceFound(device);
 
-            return device.SetDeviceDateTime(dateTime);
+            return device.SetDateTime(dateTime);
         }
 
         /// <summary>
@@ -2201,7 +2200,7 @@ namespace GALTANEX.DeviceService
         {
             if (string.IsNullOrEmpty(password))
                 throw new ArgumentNullException("password");
-            this.scanner.SetSDKPassword(password);
+            this.scanner.SdkPassword = password;
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.IO;
 using Ionic.Zip;
 using Ionic.Zlib;
 using System.Xml;
-using AndroidXml;
 using System.Text.RegularExpressions;
 
 namespace GALTANEX.DeviceService.Extensions
@@ -84,10 +83,9 @@ namespace GALTANEX.DeviceService.Extensions
 
         try
         {
-          using (MemoryStream memoryStream = new MemoryStream(_AndroidManifestXmlBody))
+          // The binary manifest is turned into plain XML text first; namespace prefixes are not kept.
+          using (XmlReader reader = XmlReader.Create(new StringReader(AndroidXmlDecompress.DecompressXML(_AndroidManifestXmlBody))))
           {
-            memoryStream.Seek(0, SeekOrigin.Begin);
-            AndroidXmlReader reader = new AndroidXmlReader(memoryStream);
             while (reader.Read())
             {
               XmlNodeType nodeType = reader.NodeType;

@@ -653,7 +653,7 @@ namespace GALTANEX.DeviceService.Extensions
         /// </summary>
         private static string GetMatchModelNumber(string modelName)
         {
-            var config = DeviceModelConfig.GetInstance();
+            var config = AppConfigHolder.ConfigHelper.GetDeviceModelConfig();
             string modelNumber = string.Empty;
 
             if (config.DeviceSeries == null || config.DeviceSeries.Count == 0)
@@ -686,7 +686,7 @@ namespace GALTANEX.DeviceService.Extensions
         /// </summary>
         public static bool SameModelNameList(string modelnumberLeft, string modelNumberRight)
         {
-            var config = DeviceModelConfig.GetInstance();
+            var config = AppConfigHolder.ConfigHelper.GetDeviceModelConfig();
             List<string> modelNumbers = new List<string>();
             bool flag = false;
 

@@ -12,6 +12,7 @@ using GALTANEX.DeviceSDK.Exceptions;
 using GALTANEX.DeviceSDK.Models;
 
 using APIException = GALTANEX.DeviceSDK.Exceptions.APIException;
+using SdkEncodingType = GALTANEX.DeviceSDK.Models.EncodingType;
 
 using GALTANEX.DeviceSDK.SDKS;
 using GALTANEX.DeviceSDK.SDKs;
@@ -2046,7 +2047,7 @@ namespace GALTANEX.DeviceService.Model
                     case DeviceMode.SettingMode:
                         // Data goes as a stream of up to 1024 bytes. It is saved only if the write
                         // succeeds, and the save result is ignored.
-                        bool result = A12API.WriteDeviceDetail(SN, CommandCodes.PC_OPERATOR_CODE_SET_WLAN_INFO, wlan, EncodingType.Stream, 1024);
+                        bool result = A12API.WriteDeviceDetail(SN, CommandCodes.PC_OPERATOR_CODE_SET_WLAN_INFO, wlan, SdkEncodingType.Stream, 1024);
                         if (result)
                         {
                             A12API.WriteDeviceDetail(SN, CommandCodes.PC_OPERATOR_CODE_SAVE_SETTING_DATA);
@@ -2070,7 +2071,7 @@ namespace GALTANEX.DeviceService.Model
                 switch (DeviceMode)
                 {
                     case DeviceMode.SettingMode:
-                        bool result = A12API.WriteDeviceDetail(SN, CommandCodes.PC_OPERATOR_CODE_SET_VPN_INFO, cert, EncodingType.Stream, 1024);
+                        bool result = A12API.WriteDeviceDetail(SN, CommandCodes.PC_OPERATOR_CODE_SET_VPN_INFO, cert, SdkEncodingType.Stream, 1024);
                         if (result)
                         {
                             A12API.WriteDeviceDetail(SN, CommandCodes.PC_OPERATOR_CODE_SAVE_SETTING_DATA);
@@ -2462,7 +2463,7 @@ namespace GALTANEX.DeviceService.Model
             {
                 throw new InvalidOperationException(string.Format("Device:{0} login failed", SN));
             }
-            if (CheckStatus == CheckStatus.Uncheck)
+            if (CheckStatus == CheckStatus.None)
             {
                 throw new InvalidOperationException(string.Format("Device:{0} not login", SN));
             }

@@ -21,7 +21,7 @@ namespace GALTANEX.DeviceService.Model
                 return false;
             }
             bool isSuccssed = false;
-            if (ValueType == ValueType.DWORD)
+            if (ValueType == ValueType.Int)
             {
                 // int.Parse throws on an empty or non-numeric RAMValue, so a DWORD item needs a
                 // numeric value before writing.
@@ -51,7 +51,7 @@ namespace GALTANEX.DeviceService.Model
             {
                 return false;
             }
-            if (ValueType == ValueType.DWORD)
+            if (ValueType == ValueType.Int)
             {
                 var keyValue = A12API.ReadDeviceDetail<int>(sn, commandCode, SeriaNumber, GALTANEX.DeviceSDK.Models.EncodingType.Null,
                     0);

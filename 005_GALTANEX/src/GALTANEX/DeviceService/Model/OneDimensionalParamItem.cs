@@ -60,6 +60,14 @@ namespace GALTANEX.DeviceService.Model
         }
 
         /// <summary>
+        /// Each row item reads through its own command code, so the given code is not used.
+        /// </summary>
+        public override bool ReadParamData(string sn, int opcode)
+        {
+            return ReadParamData(sn);
+        }
+
+        /// <summary>
         /// 写参数值
         /// </summary>
         /// <param name="sn"></param>
@@ -75,6 +83,14 @@ namespace GALTANEX.DeviceService.Model
                 RowParams[i].WriteParamData(sn);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Each row item writes through its own command code, so the given code is not used.
+        /// </summary>
+        public override bool WriteParamData(string sn, int opcode)
+        {
+            return WriteParamData(sn);
         }
 
         /// <summary>

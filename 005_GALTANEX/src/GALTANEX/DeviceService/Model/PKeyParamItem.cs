@@ -30,7 +30,7 @@ namespace GALTANEX.DeviceService.Model
                 return false;
             }
             bool isSuccssed = false;
-            if (ValueType == ValueType.DWORD)
+            if (ValueType == ValueType.Int)
             {
                 // int.Parse throws on an empty or non-numeric RAMValue.
                 isSuccssed = A12API.WriteDeviceDetail<int>(sn, commandCode, PKeyId, int.Parse(RAMValue), GALTANEX.DeviceSDK.Models.EncodingType.Null, 0);
@@ -57,7 +57,7 @@ namespace GALTANEX.DeviceService.Model
             {
                 return false;
             }
-            if (ValueType == ValueType.DWORD)
+            if (ValueType == ValueType.Int)
             {
                 var curValue = A12API.ReadDeviceDetail<int>(sn, commandCode, PKeyId, GALTANEX.DeviceSDK.Models.EncodingType.Null, 0);
                 SetValue(curValue.ToString());

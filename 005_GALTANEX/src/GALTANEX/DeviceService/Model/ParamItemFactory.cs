@@ -93,7 +93,7 @@ namespace GALTANEX.DeviceService.Model
         {
             // NameValue parameters use a single command; all others are addressed by row, starting
             // at SeriaNumber 0.
-            if (basicParam.ParamType == ParamType.NameValue)
+            if (basicParam.ParamType == (int)ParamType.BaseParam)
             {
                 var paramStringItem = new ParamItem();
                 return ModelMapper.ToParamItem(basicParam, paramStringItem);

@@ -121,7 +121,7 @@ namespace GALTANEX.DeviceService.Model
                 if (l == null) continue;
 
                 //求配置项的差集
-                ParamItem diffParam = p.Differences(l);
+                ParamBase diffParam = p.Differences(l);
 
                 //没有差异，跳过
                 if (diffParam == null) continue;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GALTANEX.DeviceService.Configs;
-using GALTANEX.DataAccess;
 using System.IO;
 
 namespace GALTANEX.DeviceService.Model

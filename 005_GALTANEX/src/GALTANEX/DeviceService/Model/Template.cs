@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using log4net;
-using GALTANEX.Serialization;
 
 namespace GALTANEX.DeviceService.Model
 {

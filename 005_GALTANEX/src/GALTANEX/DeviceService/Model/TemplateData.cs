@@ -1,4 +1,3 @@
-using GALTANEX.DataAccess;
 using GALTANEX.DeviceService.Configs;
 using System;
 using System.Collections.Generic;

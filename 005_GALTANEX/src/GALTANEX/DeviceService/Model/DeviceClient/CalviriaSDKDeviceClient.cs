@@ -115,7 +115,7 @@ namespace GALTANEX.DeviceService.Model.DeviceClient
         /// method never sets them. zfyInfo must not be null, or the property access throws
         /// NullReferenceException.
         /// </summary>
-        public void SetZFYInfo(GALTANEX.DeviceSDK.Models.ZFYUserInfo zfyInfo)
+        public void SetZFYInfo(ZFYUserInfo zfyInfo)
         {
             CalviriaSDK.SetZFYUserName(DeviceIdentity, zfyInfo.UserName);
             CalviriaSDK.SetZFYUserNo(DeviceIdentity, zfyInfo.UserNo);

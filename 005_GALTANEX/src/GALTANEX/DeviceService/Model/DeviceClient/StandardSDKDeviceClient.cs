@@ -108,7 +108,7 @@ namespace GALTANEX.DeviceService.Model.DeviceClient
         /// Only the user name and number are written. zfyInfo must not be null, or the property
         /// access throws NullReferenceException.
         /// </summary>
-        public void SetZFYInfo(GALTANEX.DeviceSDK.Models.ZFYUserInfo zfyInfo)
+        public void SetZFYInfo(ZFYUserInfo zfyInfo)
         {
             standardSDK.SetZFYUserName(zfyInfo.UserName);
             standardSDK.SetZFYUserNo(zfyInfo.UserNo);
