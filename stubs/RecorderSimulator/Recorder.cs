@@ -344,8 +344,9 @@ namespace RecorderSimulator
         /// <summary>
         /// A disk-mode vendor command: it is logged in vendor.log ("command detail" per line) and
         /// answered with the JSON a recorder sends: {"ds":SN,"sn":SN,"bc":battery} for "battery",
-        /// {"status":1} for the others. "reboot" and "setting_mode" bring the recorder back in
-        /// setting mode.
+        /// {"ds":SN,"sn":SN,"value":minutes} for "charged_time", {"status":1} for the others.
+        /// "reboot" and "setting_mode" bring the recorder back in setting mode, "power_off" turns
+        /// it off.
         /// </summary>
         public string DiskCommand(string command, string detail = null)
         {
@@ -357,9 +358,17 @@ namespace RecorderSimulator
             {
                 return string.Format("{{\"ds\":\"{0}\",\"sn\":\"{0}\",\"bc\":{1}}}", SN, GetInt("battery", 100));
             }
+            if (command == "charged_time")
+            {
+                return string.Format("{{\"ds\":\"{0}\",\"sn\":\"{0}\",\"value\":{1}}}", SN, GetInt("charged_mins", 0));
+            }
             if (command == "reboot" || command == "setting_mode")
             {
                 Set("mode", "setting");
+            }
+            else if (command == "power_off")
+            {
+                Set("power", "off");
             }
             return "{\"status\":1}";
         }

@@ -527,7 +527,7 @@ namespace GALTANEX.DeviceSDK.SDKS
         /// <typeparam name="T"></typeparam>
         /// <param name="json"></param>
         /// <returns></returns>
-        private static T GetOutput<T>(string json)
+        internal static T GetOutput<T>(string json)
         {
             try
             {

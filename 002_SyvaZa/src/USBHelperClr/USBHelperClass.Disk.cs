@@ -160,6 +160,37 @@ namespace USBHelperClr
             return DiskCommand(volume, "gather_progress", percent.ToString());
         }
 
+        /// <summary>
+        /// Progress of a task of a newer recorder: task type 1 push, 2 gather, 3 firmware.
+        /// </summary>
+        public string GatherProgress(string volume, int taskType, int percent)
+        {
+            return DiskCommand(volume, "gather_progress", percent + " " + taskType);
+        }
+
+        public string PowerOff(string volume)
+        {
+            return DiskCommand(volume, "power_off");
+        }
+
+        public string Heartbeat(string volume, ulong seqNumber)
+        {
+            return DiskCommand(volume, "heartbeat", seqNumber.ToString());
+        }
+
+        public string StopHeartbeat(string volume)
+        {
+            return DiskCommand(volume, "stop_heartbeat");
+        }
+
+        /// <summary>
+        /// The minutes the recorder has been charged.
+        /// </summary>
+        public string ReadDeviceChargedTimeMins(string volume)
+        {
+            return DiskCommand(volume, "charged_time");
+        }
+
         public string SwitchDiskModeToSettingModeCommand(string volume)
         {
             return DiskCommand(volume, "setting_mode");
