@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using JALREVAN.Language.LanguageHelper;
 using JALREVAN.Plug.PushAPN.UI.Model;
 using System;

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.Linq;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using JALREVAN.Common;
 using JALREVAN.Common.Helpers;
 using JALREVAN.Common.Models.RecorderData;
@@ -228,7 +228,7 @@ namespace JALREVAN.Plug.PushAPN.UI.ViewModels
             // Enabled so the dialog opens in edit mode. OnShowMore sets this to false for
             // read-only viewing.
             newApnInfo.IsEnabled = true;
-            WindowHelper.Show("EditApnDialog", newApnInfo, LanguageHelper.LanguageReader.GetValue("Edit"), true);
+            WindowHelper.Show("EditApnDialog", newApnInfo, LanguageReader.GetValue("Edit"), true);
         }
         #endregion
 
@@ -400,7 +400,7 @@ namespace JALREVAN.Plug.PushAPN.UI.ViewModels
             ApnInfoViewModel vo = obj as ApnInfoViewModel;
             if (vo == null) return;
             vo.IsEnabled = true;
-            WindowHelper.Show("EditApnDialog", vo, LanguageHelper.LanguageReader.GetValue("Edit"), true);
+            WindowHelper.Show("EditApnDialog", vo, LanguageReader.GetValue("Edit"), true);
         }
         #endregion
 
@@ -410,7 +410,7 @@ namespace JALREVAN.Plug.PushAPN.UI.ViewModels
             ApnInfoViewModel vo = obj as ApnInfoViewModel;
             if (vo == null) return;
             vo.IsEnabled = false;
-            WindowHelper.Show("EditApnDialog", vo, LanguageHelper.LanguageReader.GetValue("ShowDetail"), false);
+            WindowHelper.Show("EditApnDialog", vo, LanguageReader.GetValue("ShowDetail"), false);
         }
 
         private void OnDelete(object obj)
@@ -418,7 +418,7 @@ namespace JALREVAN.Plug.PushAPN.UI.ViewModels
             if (obj == null) return;
             ApnInfoViewModel vo = obj as ApnInfoViewModel;
             if (vo == null) return;
-            if (CMessageBox.Show(LanguageHelper.LanguageReader.GetValue("IsDelete"), LanguageHelper.LanguageReader.GetValue("Delete"), CMessageBoxButton.OKCancel) == CMessageBoxResult.Cancel) return;
+            if (CMessageBox.Show(LanguageReader.GetValue("IsDelete"), LanguageReader.GetValue("Delete"), CMessageBoxButton.OKCancel) == CMessageBoxResult.Cancel) return;
             // Matches by Apn value rather than by reference. With duplicate Apn values, the first
             // match in the list is the one removed.
             var toDelete = APNInfoList.FirstOrDefault(d => d.Apn == vo.Apn);
@@ -490,7 +490,7 @@ namespace JALREVAN.Plug.PushAPN.UI.ViewModels
                     type = string.IsNullOrWhiteSpace(item.APNType)?"default":item.APNType,
                     protocol = item.APNProtocolValue.ToString(),
                     roaming_protocol = item.RoamingProtocolValue.ToString(),
-                    carrier_enabled = item.CarrierEnabled.ToString(), 
+                    carrier_enabled = item.CarrierEnabled.ToString().ToLower(),
                     bearer_bitmask = item.CombineBearerBitmask(),
                     mvno_type = item.MVNOTypeValue.ToString(), 
                     mvno_match_data = item.MVNOMatchData

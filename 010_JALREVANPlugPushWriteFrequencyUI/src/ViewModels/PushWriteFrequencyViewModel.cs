@@ -1,11 +1,11 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Practices.ServiceLocation;
 using JALREVAN.Common;
 using JALREVAN.Common.Models.RecorderData;
-using JALREVAN.Language;
+using JALREVAN.Language.LanguageHelper;
 using JALREVAN.Plug.PushWriteFrequency.UI.Views;
 using System;
 using System.Collections.Generic;
@@ -99,7 +99,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
             // ones, falls back to the en-US file.
             get
             {
-                string lang = LanguageHelper.LanguageReader.CurrentLanguage;
+                string lang = LanguageReader.CurrentLanguage;
                 switch (lang)
                 {
                     case "zh-CN":
@@ -249,7 +249,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
             try
             {
                 OpenFileDialog openFileDialog = new OpenFileDialog();
-                openFileDialog.Title = LanguageHelper.LanguageReader.GetValue("ChooseFile");
+                openFileDialog.Title = LanguageReader.GetValue("ChooseFile");
                 openFileDialog.Filter = "Template File(*.tpl)|*.tpl";
                 if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
@@ -289,7 +289,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
             try
             {
                 OpenFileDialog openFileDialog = new OpenFileDialog();
-                openFileDialog.Title = LanguageHelper.LanguageReader.GetValue("ChooseFile");
+                openFileDialog.Title = LanguageReader.GetValue("ChooseFile");
                 openFileDialog.Filter = "Excel File(*.xls;*.xlsx)|*.xls;*.xlsx";
                 if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     filePath = openFileDialog.FileName;
@@ -302,7 +302,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
                     this.PersonalParametersFilePath = filePath;
                     // Other views are told to reload user details before this list is refreshed;
                     // if the spreadsheet fails to parse, neither happens and the old path is kept.
-                    Messenger.Default.Send<bool>(true, (RcChangedTypes)RcChangedTypes.RC_REFRESH_USERINFOS);
+                    Messenger.Default.Send<bool>(true, (int)RcChangedTypes.RC_REFRESH_USERINFOS);
                     this.ReflushPersonnalParameterForDevices();
                 }
             }
@@ -327,7 +327,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
             try
             {
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
-                saveFileDialog.Title = LanguageHelper.LanguageReader.GetValue("Save");
+                saveFileDialog.Title = LanguageReader.GetValue("Save");
                 saveFileDialog.Filter = "Excel File(*.xls)|*.xls";
                 saveFileDialog.FileName = "User_info";
                 if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -358,7 +358,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
             {
                 isWindowClosed = false;
                 _managementWindow = new PersonalParameterDetailView();
-                _managementWindow.Title = LanguageHelper.LanguageReader.GetValue("btnReviewPersonalParameters");
+                _managementWindow.Title = LanguageReader.GetValue("btnReviewPersonalParameters");
                 _managementWindow.Closed += OnFormClosed;
                 _managementWindow.Show();
             }
@@ -369,7 +369,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
                     _managementWindow = null;
                     isWindowClosed = false;
                     _managementWindow = new PersonalParameterDetailView();
-                    _managementWindow.Title = LanguageHelper.LanguageReader.GetValue("btnReviewPersonalParameters");
+                    _managementWindow.Title = LanguageReader.GetValue("btnReviewPersonalParameters");
                     _managementWindow.Closed += OnFormClosed;
                     _managementWindow.Show();
                 }
@@ -416,7 +416,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
                         {
                             SerialNumber = device.SN,
                             ModelName = device.ModelName,
-                            Message = System.IO.File.Exists(this.PersonalParametersFilePath) ? LanguageHelper.LanguageReader.GetValue("UserInfoLost") : "",
+                            Message = System.IO.File.Exists(this.PersonalParametersFilePath) ? LanguageReader.GetValue("UserInfoLost") : "",
                             PushStatus = PushStatus.WaittingForPush.ToString()
                         });
                     }
@@ -622,7 +622,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
                         info.GroupName = "";
                         info.Title = "";
                         info.Level = "";
-                        info.Message = LanguageHelper.LanguageReader.GetValue("UserInfoLost");
+                        info.Message = LanguageReader.GetValue("UserInfoLost");
                     }
                 }
             }
