@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Practices.ServiceLocation;
 using JALREVAN.BizControls;
@@ -35,6 +35,8 @@ using JALREVAN.BizControls.ViewModels;
 using JALREVAN.Plug.RecorderSetting.UI.UCs;
 using JALREVAN.Plug.RecorderSetting.Interface;
 using JALREVAN.Plug.RecorderSetting.Model;
+using JALREVAN.Plug.PushAPN.UI.Model;
+using APNDetail = JALREVAN.Plug.PushAPN.UI.Model.APNDetailModel;
 using System.Configuration;
 using JALREVAN.Common.Helpers;
 using System.Diagnostics;

@@ -271,18 +271,18 @@ namespace JALREVAN.Plug.RecorderSetting.UI.ViewModels
             switch (result)
             {
                 case ModifyResult.ModifyNoSelectedDevice:
-                    return LanguageHelper.LanguageReader.GetValue("PleaseSelectJALREVAN");
+                    return LanguageReader.GetValue("PleaseSelectJALREVAN");
 
                 case ModifyResult.ModifyVerifyPsFailed:
                 case ModifyResult.ModifyVerifySupPsFailed:
-                    return LanguageHelper.LanguageReader.GetValue("OldPasswordVerifFail");
+                    return LanguageReader.GetValue("OldPasswordVerifFail");
 
                 case ModifyResult.ModifyPsFailed:
                 case ModifyResult.ModifySupPsFailed:
-                    return LanguageHelper.LanguageReader.GetValue("PasswordModifFail");
+                    return LanguageReader.GetValue("PasswordModifFail");
 
                 case ModifyResult.ModifyNoDevice:
-                    return LanguageHelper.LanguageReader.GetValue("NoJALREVANTip");
+                    return LanguageReader.GetValue("NoJALREVANTip");
             }
 
             return string.Empty;
@@ -345,7 +345,7 @@ namespace JALREVAN.Plug.RecorderSetting.UI.ViewModels
             bool changepw = false;
             if (IsAdminUser())
             {
-                var msg = LanguageHelper.LanguageReader.GetValue("ChangeAllPW");
+                var msg = LanguageReader.GetValue("ChangeAllPW");
                 var question = new DialogMessage(msg, t =>
                 {
                     if (t == MessageBoxResult.OK)

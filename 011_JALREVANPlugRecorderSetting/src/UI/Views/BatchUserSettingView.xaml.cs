@@ -6,7 +6,7 @@ using GalaSoft.MvvmLight.Messaging;
 using JALREVAN.BizControls.RecorderBizControls;
 using JALREVAN.Controls.Controls;
 using JALREVAN.Language;
-using JALREVAN.Plug.RecorderSetting.ViewModel;
+using JALREVAN.Plug.RecorderSetting.ViewModels;
 
 namespace JALREVAN.Plug.RecorderSetting.UI.Views
 {

@@ -7,7 +7,7 @@ using GalaSoft.MvvmLight.Messaging;
 using JALREVAN.BizControls.RecorderBizControls;
 using JALREVAN.Controls;
 using JALREVAN.Language;
-using JALREVAN.Plug.RecorderSetting.ViewModel;
+using JALREVAN.Plug.RecorderSetting.ViewModels;
 using JALREVAN.BizControls;
 using LanguageReader = JALREVAN.Language.LanguageHelper.LanguageReader;
 
