@@ -50,7 +50,7 @@ namespace GALTANEX.DeviceSDK
         public static ProductID_s[] GetDeviceList()
         {
             Int32 iSizeItemProductID_s = Marshal.SizeOf(typeof(ProductID_s));
-            // The buffer holds at most 50 records; with a 12-byte record that is 600 bytes.
+            // The buffer holds at most 50 records; with a 32-byte record that is 1600 bytes.
             Int32 iNeedMemorySize = iSizeItemProductID_s * 50;
 
             IntPtr pPtr = Marshal.AllocHGlobal(iNeedMemorySize);
@@ -72,9 +72,9 @@ namespace GALTANEX.DeviceSDK
 
             for (int i = 0; i < dbSize; i++)
             {
-                // Record i starts i * record size bytes past the buffer start; with 12-byte
-                // records, record 3 begins at offset 36.
-                IntPtr p = new IntPtr(pPtr.ToInt32() + i * iSizeItemProductID_s);
+                // Record i starts i * record size bytes past the buffer start; with 32-byte
+                // records, record 3 begins at offset 96.
+                IntPtr p = IntPtr.Add(pPtr, i * iSizeItemProductID_s);
                 productids[i] = (ProductID_s)Marshal.PtrToStructure(p, typeof(ProductID_s));
             }
             // PtrToStructure has already copied each record into the managed array, so the array

@@ -115,7 +115,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// The device record of a recorder: hub and port, USB ids, its folder as the device path and
+    /// The device record of a recorder: hub and port, USB ids, its USB device interface path and
     /// its serial number. The caller deletes it.
     /// </summary>
     internal static Element* NewElement(Recorder recorder)
@@ -125,7 +125,7 @@ internal unsafe partial class Module1
         device->PortIndex = recorder.Port;
         device->vid = Recorder.Vid;
         device->pid = Recorder.Pid;
-        CopyText(recorder.Folder, device->detailPath, 500);
+        CopyText(recorder.DevicePath, device->detailPath, 500);
         CopyText(recorder.SN, device->sn, 32);
         return device;
     }

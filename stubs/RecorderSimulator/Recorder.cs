@@ -39,6 +39,12 @@ namespace RecorderSimulator
 
         public string SN { get; }
 
+        /// <summary>
+        /// Its USB device interface path in setting mode, as Windows names it:
+        /// \\?\USB#VID_4255&amp;PID_0001#&lt;SN&gt;#{a5dcbf10-6530-11d2-901f-00c04fb951ed}.
+        /// </summary>
+        public string DevicePath => string.Format(@"\\?\USB#VID_{0:X4}&PID_{1:X4}#{2}#{{a5dcbf10-6530-11d2-901f-00c04fb951ed}}", Vid, Pid, SN);
+
         public string StatePath => Path.Combine(Folder, "state.txt");
 
         public string SettingsPath => Path.Combine(Folder, "settings");
@@ -283,7 +289,8 @@ namespace RecorderSimulator
                 {
                     return null;
                 }
-                value = key == "volume_label" ? VolumeLabel : key == "product_id" ? Get(key, SN) : Get(key);
+                value = key == "volume_label" ? VolumeLabel : key == "product_id" ? Get(key, SN)
+                    : key == "battery" ? GetInt(key, 100).ToString() : key == "tf_capacity" ? GetInt(key, 1024).ToString() : Get(key);
             }
             return Encoding.UTF8.GetBytes(value);
         }

@@ -39,7 +39,7 @@ namespace SyvaZa
                 Element* device = Module1.NewElement(recorder);
                 lock (m_opened)
                 {
-                    device->IsOpen = m_opened.Contains(recorder.Folder);
+                    device->IsOpen = m_opened.Contains(recorder.DevicePath);
                 }
                 DeviceDetailClr detail = BulidDeviceDetailClrData(device, DeviceLinkStatusClr.deviceLinked);
                 detail.HubIndex = device->HubIndex;
@@ -78,7 +78,7 @@ namespace SyvaZa
         public unsafe bool OpenDevice(Element* deviceDetail)
         {
             string path = NativeStringHelper.FromNativeString(deviceDetail->detailPath);
-            if (!Recorders.ProtocolDevices().Any(r => r.Folder == path))
+            if (!Recorders.ProtocolDevices().Any(r => r.DevicePath == path))
             {
                 return false;
             }

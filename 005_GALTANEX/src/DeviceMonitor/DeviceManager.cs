@@ -105,7 +105,7 @@ namespace DeviceMonitor
             {
                 if (string.IsNullOrWhiteSpace(_basePath))
                 {
-                    _basePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..\\Devices\\" + new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Name);
+                    _basePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Devices", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Name);
 
                     if (!Directory.Exists(_basePath))
                     {

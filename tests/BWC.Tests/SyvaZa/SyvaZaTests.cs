@@ -42,7 +42,8 @@ namespace BWC.Tests.SyvaZa
             var framework = new ProtocolFrameWorkClr();
             framework.RegisterServe(device => heard.Enqueue(device));
             string folder = _recorders.Add("A000001", "setting", "hub=2", "port=3");
-            Func<DeviceLinkStatusClr, bool> heardOf = status => heard.Any(d => d.linkedStatus == status && Text(d.detailPath) == folder);
+            const string path = @"\\?\USB#VID_4255&PID_0001#A000001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}";
+            Func<DeviceLinkStatusClr, bool> heardOf = status => heard.Any(d => d.linkedStatus == status && Text(d.detailPath) == path);
 
             Assert.True(SimulatedRecorders.WaitFor(() => heardOf(DeviceLinkStatusClr.deviceLinked)));
             DeviceDetailClr listed = Assert.Single(framework.GetCurDeviceList(true));

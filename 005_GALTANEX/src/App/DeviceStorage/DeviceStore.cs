@@ -25,7 +25,7 @@ namespace App.DeviceStorage
             {
                 // Named after the app's own base folder, so that installs side by side keep
                 // separate records. For example, base C:\Apps\Svc1\ gives C:\Apps\Devices\Svc1.
-                storageDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"..\Devices\" + new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Name);
+                storageDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Devices", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Name);
                 if (!Directory.Exists(storageDirectory))
                 {
                     try

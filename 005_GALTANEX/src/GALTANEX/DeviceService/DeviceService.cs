@@ -1176,13 +1176,13 @@ namespace GALTANEX.DeviceService
             // The nested ReadFrequency performs the registration, device, configuration and log-in
             // checks.
             Template template = this.ReadFrequency(sn, password);
-            string templateName = string.Empty;
-            // When no path is given, a new GUID serves as both the folder name and the file name
-            // under CommonTemplate.FolderPath. flag 1 selects the TCF extension and any other
-            // value selects TPL. When a path is supplied, templateName stays empty.
+            // The template is named by a new GUID, which the TPL format requires. When no path is
+            // given, the GUID serves as both the folder name and the file name under
+            // CommonTemplate.FolderPath: flag 1 selects the TCF extension and any other value
+            // selects TPL.
+            string templateName = Guid.NewGuid().ToString();
             if (string.IsNullOrEmpty(templatePath))
             {
-                templateName = Guid.NewGuid().ToString();
                 if (flag == 1)
                 {
                     templatePath = Path.Combine(CommonTemplate.FolderPath, templateName, templateName + CommonTemplate.TCFFileExtension);

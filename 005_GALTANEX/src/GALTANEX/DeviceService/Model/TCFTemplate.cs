@@ -23,7 +23,7 @@ namespace GALTANEX.DeviceService.Model
         /// <summary>
         /// TCF模板文件或TPL模板文件所在的文件夾路徑
         /// </summary>
-        public static readonly string FolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template\\TCFTemplate");
+        public static readonly string FolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template", "TCFTemplate");
 
         /// <summary>
         /// TCF模板的版本說明
@@ -83,10 +83,9 @@ namespace GALTANEX.DeviceService.Model
                 }
                 else  //DBList多行
                 {
-                    // For a multi-row lookup only a store whose DBList belongs to blockId and
-                    // already holds rows is used; an empty DBList is skipped, so a first row can
-                    // never be created here.
-                    if (ps.DBList == null || ps.DBList.DBParamCollection == null || ps.DBList.DBParamCollection.Count == 0||ps.DBList.DBBlockId!=blockId)
+                    // For a multi-row lookup only a store whose DBList belongs to blockId is used;
+                    // it may have no rows left, e.g. after its only row was removed.
+                    if (ps.DBList == null || ps.DBList.DBParamCollection == null || ps.DBList.DBBlockId != blockId)
                     {
                         continue;
                     }
@@ -236,7 +235,7 @@ namespace GALTANEX.DeviceService.Model
         /// <summary>
         /// DCF模板文件或DTPL模板文件所在的文件夾路徑
         /// </summary>
-        public static readonly string FolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template\\DCFTemplate");
+        public static readonly string FolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template", "DCFTemplate");
 
         /// <summary>
         /// DCF參數模板參數存放對象
