@@ -99,9 +99,9 @@ internal unsafe partial class Module1
             return;
         }
         DestructPortUsbManager(self);
-        var watcher = new RecorderWatcher((recorder, linked) =>
+        var watcher = new RecorderWatcher((recorder, devicePath, linked) =>
         {
-            Element* device = NewElement(recorder);
+            Element* device = NewElement(recorder, devicePath);
             try
             {
                 callback(device, linked ? DeviceLinkStatusClr.deviceLinked : DeviceLinkStatusClr.deviceRemoved);
@@ -115,17 +115,17 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// The device record of a recorder: hub and port, USB ids, its USB device interface path and
-    /// its serial number. The caller deletes it.
+    /// The device record of a recorder: hub and port, USB ids, its USB device interface path (the
+    /// one given, else its setting-mode one) and its serial number. The caller deletes it.
     /// </summary>
-    internal static Element* NewElement(Recorder recorder)
+    internal static Element* NewElement(Recorder recorder, string devicePath = null)
     {
         Element* device = (Element*)AllocateZeroed((uint)sizeof(Element));
         device->HubIndex = recorder.Hub;
         device->PortIndex = recorder.Port;
         device->vid = Recorder.Vid;
-        device->pid = Recorder.Pid;
-        CopyText(recorder.DevicePath, device->detailPath, 500);
+        device->pid = devicePath == recorder.VolumeDevicePath ? Recorder.DiskPid : Recorder.Pid;
+        CopyText(devicePath ?? recorder.DevicePath, device->detailPath, 500);
         CopyText(recorder.SN, device->sn, 32);
         return device;
     }

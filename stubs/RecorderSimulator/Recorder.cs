@@ -1,7 +1,8 @@
 // Stand-in for one body-worn recorder: its folder <root>/<SN>/ holds state.txt (identity and
 // state, key=value lines), settings/ (what SET commands stored, one file per command code),
-// disk/ (the mass-storage volume), apps.txt (installed apps) and vendor.log (the disk-mode vendor
-// commands received). It answers commands the way a recorder does.
+// disk/ (the mass-storage volume), apps.txt (installed apps), files/ (the files sent to it by file
+// transfer) and vendor.log (the disk-mode vendor commands received). It answers commands the way
+// a recorder does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,13 +22,28 @@ namespace RecorderSimulator
         /// <summary>A password or security code did not match.</summary>
         public const int PasswordRejected = 4;
 
-        /// <summary>USB ids of a recorder in setting mode.</summary>
-        public const ushort Vid = 0x4255, Pid = 0x0001;
+        /// <summary>The command does not fit the recorder's state (file data without a file).</summary>
+        public const int Refused = 5;
+
+        /// <summary>USB ids of a recorder in setting mode, and its product id in disk mode.</summary>
+        public const ushort Vid = 0x4255, Pid = 0x0001, DiskPid = 0x0002;
 
         private static readonly object FileLock = new object();
 
         /// <summary>Partial translate-string frames received in disk mode, by recorder and code.</summary>
         private static readonly Dictionary<string, byte[]> Frames = new Dictionary<string, byte[]>();
+
+        /// <summary>The file each recorder (by folder) is receiving by file transfer.</summary>
+        private static readonly Dictionary<string, string> Transfers = new Dictionary<string, string>();
+
+        /// <summary>When each recorder (by folder) last switched mode.</summary>
+        private static readonly Dictionary<string, DateTime> Switches = new Dictionary<string, DateTime>();
+
+        /// <summary>
+        /// How long a mode switch takes: the recorder leaves the bus at once and shows in its new
+        /// mode (as a volume, or as a protocol device) only this long after.
+        /// </summary>
+        public static readonly TimeSpan SwitchTime = TimeSpan.FromSeconds(1);
 
         public Recorder(string folder)
         {
@@ -43,7 +59,12 @@ namespace RecorderSimulator
         /// Its USB device interface path in setting mode, as Windows names it:
         /// \\?\USB#VID_4255&amp;PID_0001#&lt;SN&gt;#{a5dcbf10-6530-11d2-901f-00c04fb951ed}.
         /// </summary>
-        public string DevicePath => string.Format(@"\\?\USB#VID_{0:X4}&PID_{1:X4}#{2}#{{a5dcbf10-6530-11d2-901f-00c04fb951ed}}", Vid, Pid, SN);
+        public string DevicePath => UsbPath(Pid);
+
+        /// <summary>
+        /// Its USB device interface path in disk mode, while its volume shows.
+        /// </summary>
+        public string VolumeDevicePath => UsbPath(DiskPid);
 
         public string StatePath => Path.Combine(Folder, "state.txt");
 
@@ -55,9 +76,29 @@ namespace RecorderSimulator
 
         public string AppsPath => Path.Combine(Folder, "apps.txt");
 
+        /// <summary>
+        /// The files received by file transfer, as files/&lt;type&gt;/&lt;name&gt; with the type the
+        /// transfer named (1 app, 2 boot animation, 3 shutdown animation, 4 boot logo, 11 APN file,
+        /// 12 watermark logo...).
+        /// </summary>
+        public string FilesPath => Path.Combine(Folder, "files");
+
         public bool IsPresent => File.Exists(StatePath) && Get("power", "on") != "off";
 
         public bool IsDiskMode => Get("mode", "setting") == "disk";
+
+        /// <summary>Between modes: it switched less than <see cref="SwitchTime"/> ago.</summary>
+        public bool IsSwitching
+        {
+            get
+            {
+                lock (Switches)
+                {
+                    DateTime at;
+                    return Switches.TryGetValue(Folder, out at) && DateTime.UtcNow - at < SwitchTime;
+                }
+            }
+        }
 
         /// <summary>0 protocol (Amba), 1 standard SDK, 2 Calviria SDK.</summary>
         public int SdkType => GetInt("sdk_type", 0);
@@ -120,6 +161,20 @@ namespace RecorderSimulator
             }
         }
 
+        private string UsbPath(ushort pid)
+        {
+            return string.Format(@"\\?\USB#VID_{0:X4}&PID_{1:X4}#{2}#{{a5dcbf10-6530-11d2-901f-00c04fb951ed}}", Vid, pid, SN);
+        }
+
+        private void SwitchMode(string mode)
+        {
+            Set("mode", mode);
+            lock (Switches)
+            {
+                Switches[Folder] = DateTime.UtcNow;
+            }
+        }
+
         #endregion
 
         #region setting mode: commands
@@ -147,7 +202,7 @@ namespace RecorderSimulator
 
             if (code == RecorderCommands.SetMsdc || code == RecorderCommands.SetMsdcEx)
             {
-                Set("mode", "disk");
+                SwitchMode("disk");
             }
             else if (code == RecorderCommands.InputSuperPassword || code == RecorderCommands.AdminKeyAuthentication)
             {
@@ -191,13 +246,62 @@ namespace RecorderSimulator
             {
                 Set("power", "off");
             }
+            else if (code == RecorderCommands.FileTransmitInfo)
+            {
+                // name length (UTF-16 bytes), UTF-16 file name, file size, package count, file type
+                int nameLength = payload[0];
+                string name = Encoding.Unicode.GetString(payload, 1, nameLength);
+                string folder = Path.Combine(FilesPath, payload[nameLength + 9].ToString());
+                lock (FileLock)
+                {
+                    Directory.CreateDirectory(folder);
+                    File.WriteAllBytes(Path.Combine(folder, Path.GetFileName(name)), new byte[0]);
+                }
+                lock (Transfers)
+                {
+                    Transfers[Folder] = Path.Combine(folder, Path.GetFileName(name));
+                }
+            }
+            else if (code == RecorderCommands.FileTransmit)
+            {
+                // package number, data length (2 bytes), data: appended to the file announced last
+                string file;
+                lock (Transfers)
+                {
+                    if (!Transfers.TryGetValue(Folder, out file))
+                    {
+                        return Refused;
+                    }
+                }
+                lock (FileLock)
+                {
+                    using (var stream = new FileStream(file, FileMode.Append))
+                    {
+                        stream.Write(payload, 6, BitConverter.ToInt16(payload, 4));
+                    }
+                }
+            }
             else if (code == RecorderCommands.FileExecute)
             {
-                // name length (UTF-16 bytes), UTF-16 file name, file type, package length, package
+                // name length (UTF-16 bytes), UTF-16 file name, file type (1 installs an app),
+                // package length, package
                 int nameLength = payload[0];
                 string name = Encoding.Unicode.GetString(payload, 1, nameLength);
                 string package = Encoding.UTF8.GetString(payload, nameLength + 3, payload[nameLength + 2]);
-                SetApps(Apps().Where(a => a.Value != package).Concat(new[] { new KeyValuePair<string, string>(name, package) }));
+                if (payload[nameLength + 1] == 1)
+                {
+                    SetApps(Apps().Where(a => a.Value != package).Concat(new[] { new KeyValuePair<string, string>(name, package) }));
+                }
+            }
+            else if (code == RecorderCommands.ClearWatermarkLogo)
+            {
+                lock (FileLock)
+                {
+                    if (Directory.Exists(Path.Combine(FilesPath, "12")))
+                    {
+                        Directory.Delete(Path.Combine(FilesPath, "12"), true);
+                    }
+                }
             }
             else if (code == RecorderCommands.RemoveApk)
             {
@@ -371,7 +475,7 @@ namespace RecorderSimulator
             }
             if (command == "reboot" || command == "setting_mode")
             {
-                Set("mode", "setting");
+                SwitchMode("setting");
             }
             else if (command == "power_off")
             {

@@ -15,8 +15,9 @@ namespace RecorderSimulator
     {
         public const int SetMsdc = 0x03, InputSuperPassword = 0x05, SetSuperPassword = 0x06, InputPassword = 0x07,
             SetPassword = 0x08, SetDefault = 0x31, GetTfRemainedCapacity = 0x35, InputSecurityCode = 0x46,
-            AdminKeyAuthentication = 0x48, UserKeyAuthentication = 0x49, CardFormat = 0x4F, GetDevSn = 0x53,
-            PowerOff = 0x137, FileExecute = 0x17f, GetInstalledApk = 0x180, RemoveApk = 0x181, SetMsdcEx = 0x281;
+            SetConnectionNum = 0x47, AdminKeyAuthentication = 0x48, UserKeyAuthentication = 0x49, CardFormat = 0x4F,
+            GetDevSn = 0x53, PowerOff = 0x137, FileTransmitInfo = 0x17d, FileTransmit = 0x17e, FileExecute = 0x17f,
+            GetInstalledApk = 0x180, RemoveApk = 0x181, ClearWatermarkLogo = 0x207, SetMsdcEx = 0x281;
 
         /// <summary>
         /// GET code, SET code. Below 0x4A the GET mostly comes first, from 0x4A the SET does, and
@@ -76,11 +77,11 @@ namespace RecorderSimulator
             {
                 return CommandKind.Get;
             }
-            if (SetCodes.Contains(code))
+            if (SetCodes.Contains(code) || code == SetConnectionNum)
             {
                 return CommandKind.Set;
             }
-            if (code < 0x100 || code == PowerOff || (code >= 0x17d && code <= 0x181) || code == SetMsdcEx)
+            if (code < 0x100 || code == PowerOff || (code >= 0x17d && code <= 0x181) || code == ClearWatermarkLogo || code == SetMsdcEx)
             {
                 return CommandKind.Effect;
             }

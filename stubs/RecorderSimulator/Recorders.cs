@@ -50,20 +50,21 @@ namespace RecorderSimulator
         }
 
         /// <summary>
-        /// The recorders that show as protocol devices (SDK type 0, setting mode): the ones the
-        /// protocol framework lists and links.
+        /// The recorders that show as protocol devices (SDK type 0, setting mode, not switching):
+        /// the ones the protocol framework lists and links.
         /// </summary>
         public static List<Recorder> ProtocolDevices()
         {
-            return Present().Where(r => r.SdkType == 0 && !r.IsDiskMode).ToList();
+            return Present().Where(r => r.SdkType == 0 && !r.IsDiskMode && !r.IsSwitching).ToList();
         }
 
         /// <summary>
-        /// The recorders that show as a mass-storage volume (disk mode, any SDK type).
+        /// The recorders that show as a mass-storage volume (disk mode, any SDK type, not
+        /// switching).
         /// </summary>
         public static List<Recorder> Volumes()
         {
-            return Present().Where(r => r.IsDiskMode).ToList();
+            return Present().Where(r => r.IsDiskMode && !r.IsSwitching).ToList();
         }
 
         /// <summary>
@@ -90,26 +91,32 @@ namespace RecorderSimulator
     }
 
     /// <summary>
-    /// Polls the protocol devices and reports each one that appears or goes, with true for a link
-    /// and false for a removal. Recorders present when it starts are not reported.
+    /// Polls the USB devices the recorders show as, protocol devices and (in disk mode) volumes,
+    /// and reports each one that appears or goes, with its device path and true for a link, false
+    /// for a removal. Devices present when it starts are not reported.
     /// </summary>
     public sealed class RecorderWatcher : IDisposable
     {
-        private readonly Action<Recorder, bool> _changed;
+        private readonly Action<Recorder, string, bool> _changed;
         private readonly Timer _timer;
         private readonly object _sync = new object();
-        private Dictionary<string, Recorder> _known;
+        private Dictionary<Tuple<string, string>, Recorder> _known;
 
-        public RecorderWatcher(Action<Recorder, bool> changed, int intervalMs = 200)
+        public RecorderWatcher(Action<Recorder, string, bool> changed, int intervalMs = 200)
         {
             _changed = changed;
             _known = Snapshot();
             _timer = new Timer(_ => Poll(), null, intervalMs, intervalMs);
         }
 
-        private static Dictionary<string, Recorder> Snapshot()
+        /// <summary>
+        /// The devices by recorder folder and device path.
+        /// </summary>
+        private static Dictionary<Tuple<string, string>, Recorder> Snapshot()
         {
-            return Recorders.ProtocolDevices().ToDictionary(r => r.Folder);
+            return Recorders.ProtocolDevices().Select(r => Tuple.Create(r, r.DevicePath))
+                .Concat(Recorders.Volumes().Select(r => Tuple.Create(r, r.VolumeDevicePath)))
+                .ToDictionary(d => Tuple.Create(d.Item1.Folder, d.Item2), d => d.Item1);
         }
 
         private void Poll()
@@ -120,15 +127,15 @@ namespace RecorderSimulator
             }
             try
             {
-                Dictionary<string, Recorder> before = _known, now = Snapshot();
+                Dictionary<Tuple<string, string>, Recorder> before = _known, now = Snapshot();
                 _known = now;
                 foreach (var gone in before.Keys.Except(now.Keys))
                 {
-                    _changed(before[gone], false);
+                    _changed(before[gone], gone.Item2, false);
                 }
                 foreach (var added in now.Keys.Except(before.Keys))
                 {
-                    _changed(now[added], true);
+                    _changed(now[added], added.Item2, true);
                 }
             }
             catch (Exception)

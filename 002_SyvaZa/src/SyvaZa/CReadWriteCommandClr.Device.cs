@@ -17,7 +17,7 @@ namespace SyvaZa
         /// <param name="returnLen">The number of reply bytes copied (at most returndata's length).</param>
         /// <returns>0 when the recorder accepted the command, -1 when no recorder with that serial
         /// number answers (unplugged, in disk mode or off), 4 when a password or security code did
-        /// not match.</returns>
+        /// not match, 5 when the recorder cannot carry it out (file data before any file).</returns>
         public int WriteAndRead(sbyte[] sndata, int opcode, sbyte[] paramDatas, sbyte[] returndata, int bufferSize, int timeout, ref int returnLen)
         {
             returnLen = 0;

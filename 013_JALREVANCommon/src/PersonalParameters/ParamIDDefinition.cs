@@ -14,5 +14,20 @@ namespace JALREVAN.Common
         public const int DEM_USER_NAME = 4047;
         public const int DEM_USER_PSW = 4048;
         public const int DEM_DOMAIN = 4049;
+
+        /// <summary>
+        /// The officer's identity, read and written with the recorder's officer-info commands
+        /// (not through the template): the ids of the user settings DeviceModel shows.
+        /// </summary>
+        public const int USER_NO = 4001;
+        public const int USER_NAME = 4002;
+        public const int UNIT_NO = 4003;
+        public const int UNIT_NAME = 4004;
+
+        /// <summary>
+        /// The recorder's own Wi-Fi hotspot (template ids), set from a batch user's hotspot.
+        /// </summary>
+        public const int WLAN_NAME = 4037;
+        public const int WLAN_PSW = 4038;
     }
 }

@@ -31,11 +31,13 @@ namespace BWC.Tests.DeviceService
             Files = Path.Combine(Recorders.Root, "files");
             Directory.CreateDirectory(Files);
             string[] serials = { "T100001", "T100002", "T100003", "T100004", "T100005", "T100006", "X100001" };
+            Service.Instance.RegisterDeviceService(UserType.Admin, AdminPassword);
+            // the recorders an earlier fixture plugged in went with its root
+            Assert.True(WaitFor(() => serials.All(sn => Service.FindDeviceBySN(sn) == null)), "earlier recorders still listed");
             foreach (string sn in serials)
             {
                 Plug(sn, sn[0] == 'T' ? ModelNumber : ModelNumber.Replace('T', 'X'));
             }
-            Service.Instance.RegisterDeviceService(UserType.Admin, AdminPassword);
             Assert.True(WaitFor(() => serials.All(sn => Service.FindDeviceBySN(sn) != null)), "recorders not listed");
         }
 

@@ -89,6 +89,8 @@ namespace BWC.Tests.SyvaZa
             File.WriteAllText(_recorders.DiskFile("A000003", "DCIM/video/a.mp4"), "video");
             var helper = new USBHelperClass();
 
+            // the volume shows once the switch is over
+            Assert.True(SimulatedRecorders.WaitFor(() => helper.FindAllDeviceEx().Length == 1));
             DISK_DRIVER_INFO volume = Assert.Single(helper.FindAllDeviceEx());
             Assert.Equal("VOL3", volume.VolumeName);
             FILE_INFO file = Assert.Single(helper.SearchFileFromUSBDeviceEx("VOL3", "DCIM"));
@@ -130,7 +132,7 @@ namespace BWC.Tests.SyvaZa
             Assert.Empty(helper.FindAllDevice());
             var reply = new sbyte[16];
             int length = 0;
-            Assert.Equal(0, Send("A000004", 0x53, "", reply, ref length));
+            Assert.True(SimulatedRecorders.WaitFor(() => Send("A000004", 0x53, "", reply, ref length) == 0));
             Assert.Equal("A000004", Text(reply, length));
         }
     }

@@ -3,11 +3,12 @@ using GalaSoft.MvvmLight;
 namespace JALREVAN.Common.Models.Param
 {
     /// <summary>
-    /// One choice of a multi-select parameter.
+    /// One choice of a parameter with a range of values (a list or multi-select parameter).
     /// </summary>
     public class UIMultiRangeValue : ObservableObject
     {
         private string _value;
+        private string _text;
         private bool _isSelected;
 
         /// <summary>
@@ -17,6 +18,15 @@ namespace JALREVAN.Common.Models.Param
         {
             get { return _value; }
             set { Set(ref _value, value); }
+        }
+
+        /// <summary>
+        /// The text shown for the choice.
+        /// </summary>
+        public string Text
+        {
+            get { return _text; }
+            set { Set(ref _text, value); }
         }
 
         public bool IsSelected

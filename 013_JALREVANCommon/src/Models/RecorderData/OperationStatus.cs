@@ -23,6 +23,7 @@ namespace JALREVAN.Common.Models.RecorderData
         NoSupportedConfigVersion,
 
         FactoryDefaultsSucceeded,
+        FactoryDefaultsFailed,
 
         InstallFailedConflictBtwHHSAndPoC,
         InstallFailedConflictBtwPoCAndHHS,

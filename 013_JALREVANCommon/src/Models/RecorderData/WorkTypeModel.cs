@@ -8,6 +8,7 @@ namespace JALREVAN.Common.Models.RecorderData
     public class WorkTypeModel : ObservableObject
     {
         private int _index;
+        private string _value;
 
         /// <summary>
         /// Place in the list, from 1.
@@ -16,6 +17,15 @@ namespace JALREVAN.Common.Models.RecorderData
         {
             get { return _index; }
             set { Set(ref _index, value); }
+        }
+
+        /// <summary>
+        /// The entry's text.
+        /// </summary>
+        public string Value
+        {
+            get { return _value; }
+            set { Set(ref _value, value); }
         }
     }
 }

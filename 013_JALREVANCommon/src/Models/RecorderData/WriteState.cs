@@ -6,6 +6,7 @@ namespace JALREVAN.Common.Models.RecorderData
     public enum WriteState
     {
         None = 0,
-        WriteSucceeded
+        WriteSucceeded,
+        WriteFailed
     }
 }

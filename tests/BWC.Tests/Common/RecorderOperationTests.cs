@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using BWC.Tests.DeviceService;
+using BWC.Tests.Support;
+using GALTANEX.DeviceService.Model;
+using Ionic.Zip;
+using JALREVAN.Common;
+using JALREVAN.Common.Models.Param;
+using JALREVAN.Common.Models.RecorderData;
+using JALREVAN.Config;
+using Xunit;
+using static BWC.Tests.DeviceService.DeviceServiceFixture;
+using CheckStatus = JALREVAN.Common.Models.RecorderData.CheckStatus;
+using DeviceMode = JALREVAN.Common.Models.RecorderData.DeviceMode;
+using OperationStatus = JALREVAN.Common.Models.RecorderData.OperationStatus;
+
+namespace BWC.Tests.Common
+{
+    /// <summary>
+    /// The plug-ins' jobs through RecorderOperation and DeviceModel, signed in as Admin, on the
+    /// device service's simulated recorders.
+    /// </summary>
+    [Collection(SimulatedRecorders.Collection)]
+    public class RecorderOperationTests : IClassFixture<DeviceServiceFixture>
+    {
+        private static readonly object startLock = new object();
+        private readonly DeviceServiceFixture _fixture;
+
+        public RecorderOperationTests(DeviceServiceFixture fixture)
+        {
+            _fixture = fixture;
+            lock (startLock)
+            {
+                if (AuthorityManager.Instance.CurrentSysAccount != "Admin")
+                {
+                    string config = Path.Combine(fixture.Files, "BWC.exe.config");
+                    File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings /></configuration>");
+                    AppConfigManager.SetConfig(config);
+                    AuthorityManager.Instance.CurrentSysAccount = "Admin";
+                    AuthorityManager.Instance.SysPassword = AdminPassword;
+                }
+            }
+            // Made where there is no synchronization context, so the device list changes at once.
+            Operation = Task.Run(() => RecorderOperation.Instance).Result;
+        }
+
+        private RecorderOperation Operation { get; }
+
+        private string NewFile(string name)
+        {
+            return Path.Combine(_fixture.Files, Guid.NewGuid().ToString("N") + "-" + name);
+        }
+
+        /// <summary>
+        /// The listed recorder of that SN, waiting for it to be linked and opened.
+        /// </summary>
+        private DeviceModel Recorder(string sn)
+        {
+            Assert.True(WaitFor(() => Operation.GetDeviceModels().Any(d => d.SN == sn && d.CheckStatus == CheckStatus.Checked)), sn + " not listed");
+            return Operation.GetDeviceModels().First(d => d.SN == sn);
+        }
+
+        private static ParamModel Param(DeviceModel device, int paramId)
+        {
+            return device.DetailParamModels.First(p => p.ParamId == paramId);
+        }
+
+        [Fact]
+        public void RecorderPluggedInAndPulledOutIsListedAndReported()
+        {
+            var heard = new ConcurrentQueue<Tuple<string, DeviceLinkStatus>>();
+            EventHandler<UsbLinkedEventArgs> handler = (sender, e) => heard.Enqueue(Tuple.Create(e.SN, e.DeviceLinkStatus));
+            Operation.UsbLinked += handler;
+            try
+            {
+                string folder = _fixture.Plug("T100021");
+
+                Assert.True(WaitFor(() => heard.Contains(Tuple.Create("T100021", DeviceLinkStatus.LinkUp))));
+                DeviceModel device = Operation.DeviceModels.Single(d => d.SN == "T100021");
+                Assert.True(device.SeqNum > 0);
+                Assert.Equal(CheckStatus.Checked, device.CheckStatus);
+                // The batch entry is listed only while the writable recorders are all of one model.
+                DeviceModel batch = Operation.DeviceModels.First();
+                Assert.Equal(0, batch.SeqNum);
+                Assert.False(batch.Visibility);
+                Directory.Delete(Path.Combine(_fixture.Recorders.Root, "X100001"), true);
+                Assert.True(WaitFor(() => batch.Visibility));
+                Assert.Equal(ModelNumber, batch.ModelNumber);
+
+                Directory.Delete(folder, true);
+                Assert.True(WaitFor(() => heard.Contains(Tuple.Create("T100021", DeviceLinkStatus.LinkDown))));
+                Assert.DoesNotContain(Operation.DeviceModels, d => d.SN == "T100021");
+                Assert.Null(Operation.GetDeviceModels().FirstOrDefault(d => d.SN == "T100021"));
+            }
+            finally
+            {
+                Operation.UsbLinked -= handler;
+            }
+        }
+
+        [Fact]
+        public async Task ReadFillsTheParameterModels()
+        {
+            _fixture.Setting("T100001", 0x13, "", "Unit 7");
+            _fixture.Setting("T100001", 0x4a, "", "1");
+            _fixture.Setting("T100001", 0x301, "0100", "office");
+            DeviceModel device = Recorder("T100001");
+            _fixture.Service.SetZFYInfo("T100001", new ZFYUserInfo { UserName = "Alice", UserNo = "1001" }, AdminPassword);
+
+            await device.ReadDataAsync();
+
+            Assert.Equal(OperationStatus.ReadSucceeded, device.OperationStatus);
+            Assert.Equal("Unit 7", Param(device, 4022).ParamValue);
+            Assert.IsType<InputParamModel>(Param(device, 4022));
+            ParamModel resolution = Param(device, 4020);
+            Assert.Equal(UIControlType.Enum, resolution.UIControlType);
+            Assert.Equal("1", resolution.ParamValue);
+            Assert.Equal("1280x720", resolution.RangeValues.Single(r => r.Value == "1").Text);
+            ParamModel hotspots = Param(device, 806);
+            Assert.Equal(UIControlType.STAList, hotspots.UIControlType);
+            Assert.Equal("office", hotspots.Items.OfType<WifiPwdModel>().First(w => w.Index == 1).SSId);
+            Assert.Equal(UIControlType.WorkType, Param(device, 818).UIControlType);
+            Assert.Equal("Alice", device.UserParamModels.Single(p => p.ParamId == ParamIDDefinition.USER_NAME).ParamValue);
+            Assert.False(device.IsSupportedApnSetting());
+        }
+
+        [Fact]
+        public async Task RecordersThatCannotBeUsedSayWhy()
+        {
+            _fixture.Plug("X100021", ModelNumber.Replace('T', 'X'));
+            _fixture.Recorders.Add("T100023", "setting", "model_name=DSJ-T1", "model_number=" + ModelNumber, "config_version=" + ConfigVersion,
+                "fw_version=V1.0.00.000.0001", "admin_password=135791");
+            DeviceModel unknownModel = Recorder("X100021");
+            Assert.True(WaitFor(() => Operation.GetDeviceModels().Any(d => d.SN == "T100023")));
+
+            await unknownModel.ReadDataAsync();
+
+            Assert.Equal(OperationStatus.NoSupportedConfigVersion, unknownModel.OperationStatus);
+            DeviceModel otherPassword = Operation.GetDeviceModels().Single(d => d.SN == "T100023");
+            Assert.Equal(CheckStatus.PasswordError, otherPassword.CheckStatus);
+            Assert.Equal(OperationStatus.CheckFailed, otherPassword.OperationStatus);
+            Assert.DoesNotContain(otherPassword, Operation.GetCanWriteDeviceModels());
+        }
+
+        [Fact]
+        public async Task EditedValuesAreCheckedAgainstTheTemplate()
+        {
+            DeviceModel device = Recorder("T100001");
+            await device.ReadDataAsync();
+            var sleep = (InputParamModel)Param(device, 4021);
+            var alias = (InputParamModel)Param(device, 4022);
+            var hotspot = (WifiPwdModel)Param(device, 806).Items[0];
+
+            sleep.ParamValue = "ten";
+            alias.ParamValue = new string('a', 33);
+            hotspot.Password = "short";
+
+            Assert.NotEqual("", sleep["ParamValue"]);
+            Assert.NotEqual("", alias["ParamValue"]);
+            Assert.NotEqual("", hotspot["Password"]);
+            sleep.ParamValue = "10";
+            alias.ParamValue = new string('a', 32);
+            hotspot.Password = "";
+            Assert.Equal("", sleep["ParamValue"] + alias["ParamValue"] + hotspot["Password"]);
+        }
+
+        [Fact]
+        public async Task ChangedValuesAreWrittenToTheRecorder()
+        {
+            DeviceModel device = Recorder("T100002");
+            await device.ReadDataAsync();
+            Param(device, 4022).ParamValue = "Written";
+            ((WifiPwdModel)Param(device, 806).Items[1]).Password = "secret99";
+            device.UserParamModels.Single(p => p.ParamId == ParamIDDefinition.USER_NAME).ParamValue = "Bob";
+            device.UserParamModels.Single(p => p.ParamId == ParamIDDefinition.USER_NO).ParamValue = "007";
+
+            Assert.True(await device.WriteDataAsync());
+
+            Template read = _fixture.Service.ReadFrequency("T100002", AdminPassword);
+            Assert.Equal(WriteState.WriteSucceeded, device.WriteState);
+            Assert.Equal("Written", Item(read, 4022).RAMValue);
+            Assert.Equal("secret99", Cell(read, 806, 2, 4036).RAMValue);
+            Assert.Equal("Bob", _fixture.Service.GetZFYInfo("T100002", AdminPassword).UserName);
+        }
+
+        [Fact]
+        public async Task SavedTemplateLoadsBack()
+        {
+            DeviceModel device = Recorder("T100003");
+            await device.ReadDataAsync();
+            Param(device, 4022).ParamValue = "Saved";
+            string path = NewFile("saved.tpl");
+
+            Assert.True(await device.SaveTemplateAsync(path, ""));
+            Param(device, 4022).ParamValue = "Changed";
+            Assert.True(await device.LoadTemplateAsync(path, NewFile("apn.xml")));
+
+            Assert.Equal("Saved", Param(device, 4022).ParamValue);
+        }
+
+        [Fact]
+        public async Task FactoryResetClearsTheRecorderSettings()
+        {
+            _fixture.Setting("T100004", 0x13, "", "Before");
+            DeviceModel device = Recorder("T100004");
+
+            Assert.True(await device.SetDeviceDefaultAsync());
+
+            Assert.Equal(OperationStatus.FactoryDefaultsSucceeded, device.OperationStatus);
+            Assert.Equal("", Param(device, 4022).ParamValue);
+        }
+
+        [Fact]
+        public async Task ApkIsInstalledListedAndUninstalled()
+        {
+            DeviceModel device = Recorder("T100005");
+            string apk = WriteApk("com.example.patrol");
+
+            Assert.Equal(0, await device.InstallApkAsync(apk));
+            APKInfo installed = (await device.GetApkListAsync()).Single(a => a.ApkName == Path.GetFileName(apk));
+            Assert.True(await device.UnInstallApkAsync(installed));
+
+            Assert.DoesNotContain(await device.GetApkListAsync(), a => a.ApkName == Path.GetFileName(apk));
+        }
+
+        [Fact]
+        public async Task ApnFileIsPushedToTheRecorder()
+        {
+            DeviceModel device = Recorder("T100006");
+            string apn = NewFile("APN_1.xml");
+            File.WriteAllText(apn, "<apns><apn name=\"Work\" apn=\"work.net\" mcc=\"460\" mnc=\"01\" /></apns>");
+
+            Assert.True(await device.PushAPNInfoFileAsync(apn));
+
+            // The recorder took it as its APN file (type 11) under the name it applies APN settings from.
+            Assert.Equal(File.ReadAllText(apn), File.ReadAllText(Path.Combine(_fixture.Recorders.Root, "T100006", "files", "11", "APN_config.xml")));
+        }
+
+        [Fact]
+        public async Task DiskModeGivesTheRecorderDrive()
+        {
+            _fixture.Plug("T100022");
+            DeviceModel device = Recorder("T100022");
+
+            string drive = await device.GetDeviceDiskDriverAsync();
+
+            Assert.NotEqual("", drive);
+            Assert.Equal(DeviceMode.DiskMode, device.DeviceMode);
+        }
+
+        [Fact]
+        public void AdministratorChangesTheUserPassword()
+        {
+            DeviceModel device = Recorder("T100001");
+
+            Assert.True(Operation.ChangeUserPassword("T100001", "246810"));
+
+            Assert.True(device.CheckUserPassword("246810"));
+            Assert.False(device.CheckUserPassword(UserPassword));
+        }
+
+        [Fact]
+        public async Task OfficerAndPublicTemplateArePushedAs010Does()
+        {
+            Recorder("T100003");
+            Template template = _fixture.Service.GetDefaultTemplate(ModelNumber, ConfigVersion);
+            Item(template, 4022).SetValue("Public");
+            string path = NewFile("public.tpl");
+            _fixture.Service.SaveTemplate(template, path, "");
+            Assert.True(Operation.LoadImportedPublicTemplate(path));
+            var personal = new Dictionary<int, string> { { ParamIDDefinition.UserTitle, "Sergeant" } };
+
+            Assert.True(Operation.SetZFYInfo("T100003", "Carol", "1203", "G7", "Group Seven"));
+            Assert.Equal(1, Operation.WritePersonalData("T100003", personal));
+            Assert.True(await Operation.WritePublicData("T100003", personal));
+
+            ZFYUserInfo officer = _fixture.Service.GetZFYInfo("T100003", AdminPassword);
+            Assert.Equal(new[] { "Carol", "1203", "G7", "Group Seven" }, new[] { officer.UserName, officer.UserNo, officer.UnitNo, officer.UnitName });
+            Assert.Equal("Public", Item(_fixture.Service.ReadFrequency("T100003", AdminPassword), 4022).RAMValue);
+        }
+
+        /// <summary>
+        /// An APK that holds only its manifest, in Android's binary XML: a string pool (manifest,
+        /// package, the package name) then the manifest element with its package attribute.
+        /// </summary>
+        private string WriteApk(string package)
+        {
+            string[] strings = { "manifest", "package", package };
+            var pool = new List<byte>();
+            var offsets = new List<int>();
+            foreach (string s in strings)
+            {
+                offsets.Add(pool.Count);
+                pool.AddRange(BitConverter.GetBytes((short)s.Length));
+                pool.AddRange(Encoding.Unicode.GetBytes(s + "\0"));
+            }
+            while (pool.Count % 4 != 0)
+            {
+                pool.Add(0);
+            }
+            int tagsAt = 36 + strings.Length * 4 + pool.Count;
+            int[] head = { 0x00080003, 0, 0x001C0001, tagsAt, strings.Length, 0, 0, 0, 0 };
+            int[] tags = { 0x00100102, 0, 56, -1, -1, 0, 0, 1, 0, -1, 1, 2, 0, 0, 0x00100103, 0, 24, -1, -1, 0, 0x00100101, 0, 0, 0, 0, 0 };
+            byte[] xml = head.Concat(offsets).SelectMany(BitConverter.GetBytes).Concat(pool).Concat(tags.SelectMany(BitConverter.GetBytes)).ToArray();
+            string apk = NewFile("patrol.apk");
+            using (var zip = new ZipFile())
+            {
+                zip.AddEntry("AndroidManifest.xml", xml);
+                zip.Save(apk);
+            }
+            return apk;
+        }
+    }
+}
