@@ -65,8 +65,7 @@ namespace BWC
             }
             plugHost.Content = view;
             plugImage.Source = new BitmapImage(new Uri("pack://application:,,," + plug.MenuImage));
-            // Qualified: SyvaZa declares a TextBlock struct in the global namespace.
-            plugName.SetResourceReference(System.Windows.Controls.TextBlock.TextProperty, plug.MenuName);
+            plugName.SetResourceReference(TextBlock.TextProperty, plug.MenuName);
         }
 
         private void OnModifyPassword(object sender, RoutedEventArgs e)

@@ -5,143 +5,143 @@ using System.Runtime.InteropServices;
 
 namespace std
 {
-    public struct ArrayLink { }
+    internal struct ArrayLink { }
     public struct Buffer { }
-    public struct BufferContainer { }
-    public struct BufferHead { }
-    public struct ff { }
-    public struct jh { }
-    public struct jj { }
-    public struct lg { }
-    public struct lh { }
-    public struct li { }
-    public struct ListContainer { }
-    public struct ListHead { }
-    public struct ListHolder { }
-    public struct ListIterator { }
-    public struct ListIteratorHolder { }
-    public struct ListLinkHolder { }
-    public struct ListNode { }
-    public struct ll { }
-    public struct MapAllocator { }
-    public struct MapBase { }
-    public struct MapContainer { }
-    public struct mq { }
-    public struct ms { }
-    public struct mu { }
-    public struct my { }
-    public struct mz { }
-    public struct na { }
-    public struct nc { }
-    public struct nd { }
-    public struct ne { }
-    public struct nf { }
-    public struct ni { }
-    public struct nl { }
-    public struct NodeAllocator { }
-    public struct NodeArray { }
-    public struct NodeIterator { }
-    public struct np { }
-    public struct nt { }
-    public struct nu { }
-    public struct nv { }
-    public struct nw { }
-    public struct nx { }
-    public struct ny { }
-    public struct nz { }
-    public struct oc { }
-    public struct oy { }
-    public struct PairIteratorSource { }
-    public struct pb { }
-    public struct pl { }
-    public struct po { }
-    public struct PoVector { }
-    public struct PqHolder { }
-    public struct PrHolder { }
-    public struct ps { }
-    public struct PsLink { }
-    public struct pt { }
-    public struct pu { }
-    public struct qd { }
-    public struct qe { }
-    public struct qk { }
-    public struct qm { }
-    public struct qt { }
-    public struct qu { }
-    public struct qy { }
-    public struct qz { }
+    internal struct BufferContainer { }
+    internal struct BufferHead { }
+    internal struct ff { }
+    internal struct jh { }
+    internal struct jj { }
+    internal struct lg { }
+    internal struct lh { }
+    internal struct li { }
+    internal struct ListContainer { }
+    internal struct ListHead { }
+    internal struct ListHolder { }
+    internal struct ListIterator { }
+    internal struct ListIteratorHolder { }
+    internal struct ListLinkHolder { }
+    internal struct ListNode { }
+    internal struct ll { }
+    internal struct MapAllocator { }
+    internal struct MapBase { }
+    internal struct MapContainer { }
+    internal struct mq { }
+    internal struct ms { }
+    internal struct mu { }
+    internal struct my { }
+    internal struct mz { }
+    internal struct na { }
+    internal struct nc { }
+    internal struct nd { }
+    internal struct ne { }
+    internal struct nf { }
+    internal struct ni { }
+    internal struct nl { }
+    internal struct NodeAllocator { }
+    internal struct NodeArray { }
+    internal struct NodeIterator { }
+    internal struct np { }
+    internal struct nt { }
+    internal struct nu { }
+    internal struct nv { }
+    internal struct nw { }
+    internal struct nx { }
+    internal struct ny { }
+    internal struct nz { }
+    internal struct oc { }
+    internal struct oy { }
+    internal struct PairIteratorSource { }
+    internal struct pb { }
+    internal struct pl { }
+    internal struct po { }
+    internal struct PoVector { }
+    internal struct PqHolder { }
+    internal struct PrHolder { }
+    internal struct ps { }
+    internal struct PsLink { }
+    internal struct pt { }
+    internal struct pu { }
+    internal struct qd { }
+    internal struct qe { }
+    internal struct qk { }
+    internal struct qm { }
+    internal struct qt { }
+    internal struct qu { }
+    internal struct qy { }
+    internal struct qz { }
     /// <summary>An iterator over the 556-byte entries: the entry pointer in its first word.</summary>
-    public struct rf { internal int Ptr; }
-    public struct rg { }
-    public struct rh { }
-    public struct ri { }
-    public struct TreeIterator { }
-    public struct TreeIteratorCopy { }
-    public struct TreeNode { }
-    public struct ValueIterator { }
-    public struct ValuePointer { }
-    public struct VectorBase { }
+    internal struct rf { internal int Ptr; }
+    internal struct rg { }
+    internal struct rh { }
+    internal struct ri { }
+    internal struct TreeIterator { }
+    internal struct TreeIteratorCopy { }
+    internal struct TreeNode { }
+    internal struct ValueIterator { }
+    internal struct ValuePointer { }
+    internal struct VectorBase { }
 }
 
 namespace bS
 {
-    public struct jd { }
-    public struct kH { }
-    public struct kn { }
-    public struct kV { }
-    public struct oD { }
-    public struct oo { }
-    public struct oQ { }
-    public struct os { }
-    public struct ou { }
-    public struct oV { }
-    public struct pG { }
-    public struct pi { }
-    public struct pm { }
-    public struct Uf { }
-    public struct Ul { }
-    public struct x2 { }
-    public struct xe { }
-    public struct Yg { }
-    public struct Z1 { }
-    public struct Z7 { }
-    public struct ZA { }
-    public struct ZF { }
-    public struct Zf { }
-    public struct Zg { }
-    public struct ZJ { }
-    public struct ZN { }
-    public struct ZZ { }
+    internal struct jd { }
+    internal struct kH { }
+    internal struct kn { }
+    internal struct kV { }
+    internal struct oD { }
+    internal struct oo { }
+    internal struct oQ { }
+    internal struct os { }
+    internal struct ou { }
+    internal struct oV { }
+    internal struct pG { }
+    internal struct pi { }
+    internal struct pm { }
+    internal struct Uf { }
+    internal struct Ul { }
+    internal struct x2 { }
+    internal struct xe { }
+    internal struct Yg { }
+    internal struct Z1 { }
+    internal struct Z7 { }
+    internal struct ZA { }
+    internal struct ZF { }
+    internal struct Zf { }
+    internal struct Zg { }
+    internal struct ZJ { }
+    internal struct ZN { }
+    internal struct ZZ { }
 }
 
 namespace fq_recv
 {
-    public struct ku { }
+    internal struct ku { }
 }
 
-public struct binode { }
-public struct Cursor { }
-public struct FilterList { }
-public struct jd { }
-public struct ListNodeBase { }
-public struct MapAllocatorBase { }
-public struct p5 { }
-public struct pm { }
-public struct PortUsbManager { }
-public struct QueryCommand { }
-public struct TextBlock { }
-public struct TextBuilder { }
-public struct ThreadHandle { }
+internal struct binode { }
+internal struct Cursor { }
+internal struct FilterList { }
+internal struct jd { }
+internal struct ListNodeBase { }
+internal struct MapAllocatorBase { }
+internal struct p5 { }
+internal struct pm { }
+internal struct PortUsbManager { }
+internal struct QueryCommand { }
+internal struct TextBlock { }
+internal struct TextBuilder { }
+internal struct ThreadHandle { }
 public struct ThreadRecord { }
-public struct TreeNodeRef { }
-public struct USBSCSI { }
-public struct Za { }
-public struct ZN { }
-public struct ZU { }
+internal struct TreeNodeRef { }
+internal struct USBSCSI { }
+internal struct Za { }
+internal struct ZN { }
+internal struct ZU { }
 
-public struct CLog
+internal struct CLog
 {
-    public struct ZY { }
+    internal struct ZY { }
 }
 
 /// <summary>

@@ -19,14 +19,7 @@ namespace GALTANEX.DeviceService.Extensions
         /// <param name="reportLinked">Also report, once, the recorders already linked.</param>
         public void Start(bool reportLinked)
         {
-            UsbLinkNotifier.Subscribe(OnLinkChanged);
-            if (reportLinked)
-            {
-                foreach (DeviceDetailClr detail in UsbLinkNotifier.GetLinkedDevices())
-                {
-                    OnLinkChanged(detail);
-                }
-            }
+            UsbLinkNotifier.Start(OnLinkChanged, reportLinked);
         }
 
         public void Stop()

@@ -35,6 +35,21 @@ namespace GALTANEX.DeviceService.Extensions
             }
         }
 
+        /// <summary>
+        /// Subscribes the handler and, when asked, hands it once each device linked now.
+        /// </summary>
+        internal static void Start(UsbLinkHandler handler, bool reportLinked)
+        {
+            Subscribe(handler);
+            if (reportLinked)
+            {
+                foreach (DeviceDetailClr detail in GetLinkedDevices())
+                {
+                    handler(detail);
+                }
+            }
+        }
+
         internal static void Unsubscribe(UsbLinkHandler handler)
         {
             lock (syncRoot)
