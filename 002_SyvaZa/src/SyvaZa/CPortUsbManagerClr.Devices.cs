@@ -16,12 +16,12 @@ namespace SyvaZa
         private HashSet<string> m_listed = new HashSet<string>();
 
         /// <summary>
-        /// The handler hears each device that appears or goes from now on, with its device path.
-        /// A later call replaces the handler.
+        /// The handler hears each device that appears or goes from now on, with its device path,
+        /// beside the handlers registered before it.
         /// </summary>
         public unsafe void RegisterServe(UsbLinkHandler linkEvent)
         {
-            m_linkHander = linkEvent;
+            m_linkHander += linkEvent;
             Module1.WatchLinks(m_pUsbManager, ExcuteHandler);
         }
 

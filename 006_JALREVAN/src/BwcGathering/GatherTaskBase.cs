@@ -319,6 +319,13 @@ namespace BwcGathering
                 // partial success.
                 if (IsDeviceCanNotBeAccessed(result))
                 {
+                    // No destination has room: raised as GatherTask expects it, which reports the
+                    // lack of disk space.
+                    if (result == GatherFileState.DiskFull)
+                    {
+                        throw new InvalidOperationException("disk full");
+                    }
+
                     this.failedCount = 0;
                     break;
                 }

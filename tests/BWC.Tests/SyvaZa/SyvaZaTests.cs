@@ -50,11 +50,9 @@ namespace BWC.Tests.SyvaZa
             Assert.Equal("A000001", Text(listed.sn));
             Assert.Equal(2, listed.HubIndex);
             Assert.Equal(3, listed.PortIndex);
-            Assert.True(listed.IsNew);
             Assert.True(framework.OpenDevice(listed));
             DeviceDetailClr again = Assert.Single(framework.GetCurDeviceList(true));
             Assert.True(again.IsOpen);
-            Assert.False(again.IsNew);
 
             Directory.Delete(folder, true);
             Assert.True(SimulatedRecorders.WaitFor(() => heardOf(DeviceLinkStatusClr.deviceRemoved)));

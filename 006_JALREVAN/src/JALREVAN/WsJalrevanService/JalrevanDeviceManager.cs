@@ -340,7 +340,7 @@ namespace JALREVAN.WsJalrevanService
                 // In disk mode the physical path must already be known and no mode change may be
                 // in progress. Otherwise the caller gets the "entering disk mode" code and may
                 // retry.
-                if (device.ModeChangeStatus == ModeChangeStatus.Changing ||
+                if (device.ModeChangeStatus == ModeChangeStatus.SettingMode2DiskMode ||
                     string.IsNullOrWhiteSpace(device.DiskVolumePhysicalPath))
                 {
                     AppLogger.LogError($"[SetZFYInfo] Device:{GetDeviceLogStr(sn)} send ZFYInfo failed, now device is " +
@@ -2064,7 +2064,7 @@ namespace JALREVAN.WsJalrevanService
                 }
 
                 parameter.SetAttributeValue(IDAttrName, param.ParamId);
-                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.Write));
+                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.WriteData));
                 parameter.SetAttributeValue(ArgAttrPrefix + 1, Arg1Value);
                 parameter.SetAttributeValue(ArgAttrPrefix + 2, Arg1Value);
                 parameter.SetAttributeValue(ValueAttrName, strValue);
@@ -2086,7 +2086,7 @@ namespace JALREVAN.WsJalrevanService
                 }
 
                 parameter.SetAttributeValue(IDAttrName, param.ParamId);
-                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.Write));
+                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.WriteData));
                 parameter.SetAttributeValue(ArgAttrPrefix + 1, paramDev.WLANMode);
                 parameter.SetAttributeValue(ArgAttrPrefix + 2,
                     paramDev.WLANMode == 0 ? 0 : paramDev.SeriaNumber);
@@ -2108,7 +2108,7 @@ namespace JALREVAN.WsJalrevanService
                 }
 
                 parameter.SetAttributeValue(IDAttrName, param.ParamId);
-                parameter.SetAttributeValue(OpcodeAttrName, paramPKey.GetCommandCode(OperationType.Write));
+                parameter.SetAttributeValue(OpcodeAttrName, paramPKey.GetCommandCode(OperationType.WriteData));
                 parameter.SetAttributeValue(ArgAttrPrefix + 1, paramPKey.PKeyId);
                 parameter.SetAttributeValue(ArgAttrPrefix + 2, Arg1Value);
                 parameter.SetAttributeValue(ValueAttrName, strValue);
@@ -2129,7 +2129,7 @@ namespace JALREVAN.WsJalrevanService
                 }
 
                 parameter.SetAttributeValue(IDAttrName, param.ParamId);
-                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.Write));
+                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.WriteData));
                 parameter.SetAttributeValue(ArgAttrPrefix + 1, Arg1Value);
                 parameter.SetAttributeValue(ArgAttrPrefix + 2, paramDev.SeriaNumber);
                 parameter.SetAttributeValue(ValueAttrName, strValue);
@@ -2168,7 +2168,7 @@ namespace JALREVAN.WsJalrevanService
                 }
 
                 parameter.SetAttributeValue(IDAttrName, param.ParamId);
-                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.Write));
+                parameter.SetAttributeValue(OpcodeAttrName, paramDev.GetCommandCode(OperationType.WriteData));
                 parameter.SetAttributeValue(ArgAttrPrefix + 1, Arg1Value);
                 parameter.SetAttributeValue(ArgAttrPrefix + 2, Arg1Value);
                 parameter.SetAttributeValue(ValueAttrName, strValue);
@@ -3314,7 +3314,7 @@ namespace JALREVAN.WsJalrevanService
                     DeviceLinked(e.Device);
                     break;
                 }
-                case DeviceLinkStatus.Unlinked:
+                case DeviceLinkStatus.UnLinked:
                 {
                     DeviceUnLinked(e.Device);
                     break;

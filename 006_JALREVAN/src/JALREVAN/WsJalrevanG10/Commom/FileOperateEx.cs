@@ -158,8 +158,8 @@ namespace JALREVAN.WsJalrevanG10.Commom
 
                 // Path.GetFullPath normalises ".." segments and relative roots, so any difference
                 // means destRelativePath was not a plain relative path under destDirPath and is
-                // rejected.
-                if (Path.GetFullPath(destFilePath) != destFilePath)
+                // rejected. GetFullPath gives the platform's separator, so '\\' is compared as that.
+                if (Path.GetFullPath(destFilePath) != destFilePath.Replace('\\', Path.DirectorySeparatorChar))
                 {
                     AppLogger.LogError(string.Format("[CopyFileFromUSBDisk]dest path:{0}, is not a full path", destFilePath));
                     throw new ArgumentException("destFilePath must be a full path");
