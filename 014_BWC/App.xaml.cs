@@ -35,10 +35,10 @@ namespace BWC
                 return;
             }
 
-            LanguageReader.Load(login.Language);
+            LanguageReader.Load(login.CultureName);
             // The recorders' parameter names follow the current culture, as after a language
             // switch from the menu.
-            Thread.CurrentThread.CurrentCulture = new CultureInfo(login.Language);
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(login.CultureName);
 
             // The first use starts the device service with the signed-in account and its password.
             // It happens here, on the UI thread, so the recorder list and UsbLinked follow this

@@ -22,7 +22,7 @@ namespace BWC
         /// <summary>
         /// The culture name chosen, e.g. "zh-CN".
         /// </summary>
-        public string Language
+        public string CultureName
         {
             get { return (string)((ComboBoxItem)languageBox.SelectedItem).Tag; }
         }

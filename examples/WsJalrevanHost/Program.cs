@@ -120,7 +120,10 @@ namespace WsJalrevanHost
                     var gaInfo = new TaskGaInfo { Path = arg, TEI = sn, TaskID = "1", UPwd = password, OnlineGuid = _onlineGuid };
                     return Await(manager.SetTaskGaInfo(gaInfo));
                 case "firmware":
-                    return Await(manager.SetTaskFwInfo(new TaskFwInfo { Path = arg, TEI = sn, TaskID = "1", UPwd = password }));
+                    int upgraded = Await(manager.SetTaskFwInfo(new TaskFwInfo { Path = arg, TEI = sn, TaskID = "1", UPwd = password }));
+                    // The firmware task reboots the recorder just after its final report.
+                    Thread.Sleep(1000);
+                    return upgraded;
                 case "write":
                     return Await(manager.SetTaskWpInfo(new TaskWpInfo { Path = arg, TEI = sn, TaskID = "1", WPwd = password }));
                 case "read":
@@ -202,8 +205,6 @@ namespace WsJalrevanHost
                 return 1;
             }
 
-            // The firmware task reboots the recorder just after its final report.
-            Thread.Sleep(1000);
             return _succeeded ? 0 : 1;
         }
 

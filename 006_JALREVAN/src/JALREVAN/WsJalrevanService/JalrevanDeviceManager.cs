@@ -3043,9 +3043,9 @@ namespace JALREVAN.WsJalrevanService
 
                 // The package keeps its own file name on the device volume. CopyDataToUSBDisk takes
                 // folders, so the package's folder is given and filtered to the package itself.
-                string strSourceDir = Path.GetDirectoryName(Path.GetFullPath(strSourceFile));
-                Func<string, bool> isPackage = f => string.Equals(Path.GetFullPath(f), Path.GetFullPath(strSourceFile), StringComparison.OrdinalIgnoreCase);
-                if (FileOperateEx.CopyDataToUSBDisk(strDiskDrive, new string[] {strSourceDir}, "", isPackage, onProgress, false))
+                string strPackage = Path.GetFullPath(strSourceFile);
+                Func<string, bool> isPackage = f => string.Equals(Path.GetFullPath(f), strPackage, StringComparison.OrdinalIgnoreCase);
+                if (FileOperateEx.CopyDataToUSBDisk(strDiskDrive, new string[] {Path.GetDirectoryName(strPackage)}, "", isPackage, onProgress, false))
                 {
                     AppLogger.LogInfo(
                         $"[CopyFirmwarePackage] Device:{GetDeviceLogStr(pTaskInfo.TEI)} upgrade firmware package success.");

@@ -605,11 +605,11 @@ namespace JALREVAN.Common.Models.RecorderData
         private void TranslateParams()
         {
             string language = Language;
-            IEnumerable<ParamBase> parameters = UserParamModels.Select(m => m.Param);
-            foreach (ParamBase param in parameters.Concat(_template != null ? _template.Params : new ParamCollection()))
+            foreach (ParamModel model in UserParamModels)
             {
-                param.Translate(language);
+                model.Param.Translate(language);
             }
+            _template?.Traslate(language);
         }
 
         /// <summary>
