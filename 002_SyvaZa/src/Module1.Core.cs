@@ -89,16 +89,15 @@ internal unsafe partial class Module1
 
     /// <summary>
     /// Starts watching the recorders for the manager; each one that appears or goes reaches the
-    /// callback as a device record that lives for that call only. A second call replaces the
-    /// first.
+    /// callback as a device record that lives for that call only. The manager watches once: a
+    /// later call changes nothing.
     /// </summary>
     internal static void WatchLinks(PortUsbManager* self, LinkCallback callback)
     {
-        if (self == null)
+        if (self == null || *(IntPtr*)self != IntPtr.Zero)
         {
             return;
         }
-        DestructPortUsbManager(self);
         var watcher = new RecorderWatcher((recorder, devicePath, linked) =>
         {
             Element* device = NewElement(recorder, devicePath);

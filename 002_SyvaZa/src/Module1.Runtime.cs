@@ -1,7 +1,7 @@
 // The C runtime, Win32 and container helpers that the decompiled Module1 calls but that came from
-// the lost native image. They do their work in managed code (Marshal, Monitor). The container
-// helpers keep the 32-bit layouts that the surrounding code reads; nothing in this build reaches
-// them.
+// the lost native image. They do their work in managed code (Marshal, Monitor). The list, map and
+// vector helpers keep the 32-bit layouts that the surrounding code reads; nothing in this build
+// reaches them.
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
@@ -109,15 +109,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void* GlobalAlloc(uint flags, nuint size)
     {
-        byte* block = (byte*)@new((uint)size);
-        if ((flags & 64U) != 0)
-        {
-            for (nuint i = 0; i < size; i++)
-            {
-                block[i] = 0;
-            }
-        }
-        return block;
+        return (flags & 64U) != 0 ? AllocateZeroed((uint)size) : @new((uint)size);
     }
 
     internal static void* GlobalFree(void* block)

@@ -12,16 +12,16 @@ namespace GalaSoft.MvvmLight.Messaging
     /// </summary>
     public class DialogMessage : GenericMessage<string>
     {
-        public DialogMessage(string content, Action<MessageBoxResult> callback)
-            : base(content)
-        {
-            Callback = callback;
-        }
-
         /// <summary>
         /// Called with the user's answer; null when the sender awaits none.
         /// </summary>
-        public Action<MessageBoxResult> Callback { get; private set; }
+        private readonly Action<MessageBoxResult> _callback;
+
+        public DialogMessage(string content, Action<MessageBoxResult> callback)
+            : base(content)
+        {
+            _callback = callback;
+        }
 
         /// <summary>
         /// The icon to show, which also tells a plain tip (Information, Warning, Error) from a
@@ -34,9 +34,9 @@ namespace GalaSoft.MvvmLight.Messaging
         /// </summary>
         public void ProcessCallback(MessageBoxResult result)
         {
-            if (Callback != null)
+            if (_callback != null)
             {
-                Callback(result);
+                _callback(result);
             }
         }
     }

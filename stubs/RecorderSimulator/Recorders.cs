@@ -98,15 +98,24 @@ namespace RecorderSimulator
     public sealed class RecorderWatcher : IDisposable
     {
         private readonly Action<Recorder, string, bool> _changed;
-        private readonly Timer _timer;
-        private readonly object _sync = new object();
+        private readonly ManualResetEvent _stopped = new ManualResetEvent(false);
         private Dictionary<Tuple<string, string>, Recorder> _known;
 
+        /// <summary>
+        /// Polls on a thread of its own, so a busy thread pool does not delay a removal past the
+        /// arrival that follows it.
+        /// </summary>
         public RecorderWatcher(Action<Recorder, string, bool> changed, int intervalMs = 200)
         {
             _changed = changed;
             _known = Snapshot();
-            _timer = new Timer(_ => Poll(), null, intervalMs, intervalMs);
+            new Thread(() =>
+            {
+                while (!_stopped.WaitOne(intervalMs))
+                {
+                    Poll();
+                }
+            }) { IsBackground = true, Name = "RecorderWatcher" }.Start();
         }
 
         /// <summary>
@@ -121,10 +130,6 @@ namespace RecorderSimulator
 
         private void Poll()
         {
-            if (!Monitor.TryEnter(_sync))
-            {
-                return;
-            }
             try
             {
                 Dictionary<Tuple<string, string>, Recorder> before = _known, now = Snapshot();
@@ -143,15 +148,11 @@ namespace RecorderSimulator
                 // A folder going while it is read is seen again at the next poll; a failing
                 // listener must not end the polling thread.
             }
-            finally
-            {
-                Monitor.Exit(_sync);
-            }
         }
 
         public void Dispose()
         {
-            _timer.Dispose();
+            _stopped.Set();
         }
     }
 }

@@ -174,11 +174,7 @@ namespace GALTANEX.DeviceSDK.SDKs
         private static byte[] Encode<T>(T value, EncodingType encoding, int length)
         {
             byte[] bytes;
-            if (value is byte[])
-            {
-                bytes = value as byte[];
-            }
-            else if (value is int && encoding == EncodingType.Null)
+            if (value is int && encoding == EncodingType.Null)
             {
                 bytes = BytesConverter.GetBytes((int)(object)value);
             }
@@ -196,11 +192,7 @@ namespace GALTANEX.DeviceSDK.SDKs
         private static T Decode<T>(byte[] reply, EncodingType encoding)
         {
             object value;
-            if (typeof(T) == typeof(byte[]))
-            {
-                value = reply;
-            }
-            else if (typeof(T) == typeof(string))
+            if (typeof(T) == typeof(string))
             {
                 value = DecodeText(reply, encoding);
             }
@@ -217,7 +209,7 @@ namespace GALTANEX.DeviceSDK.SDKs
                 }
                 value = number;
             }
-            else if (typeof(T) == typeof(IList<ApkInfo>) || typeof(T) == typeof(List<ApkInfo>))
+            else if (typeof(T) == typeof(IList<ApkInfo>))
             {
                 value = DecodeApks(reply);
             }

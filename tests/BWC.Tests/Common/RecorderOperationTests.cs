@@ -3,12 +3,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using BWC.Tests.DeviceService;
 using BWC.Tests.Support;
 using GALTANEX.DeviceService.Model;
-using Ionic.Zip;
 using JALREVAN.Common;
 using JALREVAN.Common.Models.Param;
 using JALREVAN.Common.Models.RecorderData;
@@ -219,7 +217,7 @@ namespace BWC.Tests.Common
         public async Task ApkIsInstalledListedAndUninstalled()
         {
             DeviceModel device = Recorder("T100005");
-            string apk = WriteApk("com.example.patrol");
+            string apk = _fixture.Apk("patrol.apk", "com.example.patrol");
 
             Assert.Equal(0, await device.InstallApkAsync(apk));
             APKInfo installed = (await device.GetApkListAsync()).Single(a => a.ApkName == Path.GetFileName(apk));
@@ -282,38 +280,6 @@ namespace BWC.Tests.Common
             ZFYUserInfo officer = _fixture.Service.GetZFYInfo("T100003", AdminPassword);
             Assert.Equal(new[] { "Carol", "1203", "G7", "Group Seven" }, new[] { officer.UserName, officer.UserNo, officer.UnitNo, officer.UnitName });
             Assert.Equal("Public", Item(_fixture.Service.ReadFrequency("T100003", AdminPassword), 4022).RAMValue);
-        }
-
-        /// <summary>
-        /// An APK that holds only its manifest, in Android's binary XML: a string pool (manifest,
-        /// package, the package name) then the manifest element with its package attribute.
-        /// </summary>
-        private string WriteApk(string package)
-        {
-            string[] strings = { "manifest", "package", package };
-            var pool = new List<byte>();
-            var offsets = new List<int>();
-            foreach (string s in strings)
-            {
-                offsets.Add(pool.Count);
-                pool.AddRange(BitConverter.GetBytes((short)s.Length));
-                pool.AddRange(Encoding.Unicode.GetBytes(s + "\0"));
-            }
-            while (pool.Count % 4 != 0)
-            {
-                pool.Add(0);
-            }
-            int tagsAt = 36 + strings.Length * 4 + pool.Count;
-            int[] head = { 0x00080003, 0, 0x001C0001, tagsAt, strings.Length, 0, 0, 0, 0 };
-            int[] tags = { 0x00100102, 0, 56, -1, -1, 0, 0, 1, 0, -1, 1, 2, 0, 0, 0x00100103, 0, 24, -1, -1, 0, 0x00100101, 0, 0, 0, 0, 0 };
-            byte[] xml = head.Concat(offsets).SelectMany(BitConverter.GetBytes).Concat(pool).Concat(tags.SelectMany(BitConverter.GetBytes)).ToArray();
-            string apk = NewFile("patrol.apk");
-            using (var zip = new ZipFile())
-            {
-                zip.AddEntry("AndroidManifest.xml", xml);
-                zip.Save(apk);
-            }
-            return apk;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using BWC.Tests.Support;
+using Ionic.Zip;
 using GALTANEX.DeviceService.Model;
 using GALTANEX.DeviceService.Model.Authority;
 using Xunit;
@@ -88,6 +89,46 @@ namespace BWC.Tests.DeviceService
         {
             var block = (OneDimensionalParamItem)template.Params.First(p => p.ParamId == blockId);
             return block.RowParams.First(r => r.RowNo == row).RowParamItem.First(p => p.ParamId == paramId);
+        }
+
+        /// <summary>
+        /// An APK: a zip holding a binary AndroidManifest.xml whose manifest element names the
+        /// package, and 9000 bytes more, so that it goes to the recorder in three packages.
+        /// </summary>
+        public string Apk(string name, string package)
+        {
+            var strings = new[] { "manifest", "package", package };
+            var pool = new MemoryStream();
+            var offsets = new BinaryWriter(new MemoryStream());
+            foreach (string s in strings)
+            {
+                offsets.Write((int)pool.Length);
+                pool.Write(BitConverter.GetBytes((short)s.Length), 0, 2);
+                byte[] text = Encoding.Unicode.GetBytes(s + "\0");
+                pool.Write(text, 0, text.Length);
+            }
+            while (pool.Length % 4 != 0)
+            {
+                pool.WriteByte(0);
+            }
+            int stringChunk = 28 + strings.Length * 4 + (int)pool.Length;
+            var xml = new BinaryWriter(new MemoryStream());
+            xml.Write(new[] { 0x00080003, 0, 0x001C0001, stringChunk, strings.Length, 0, 0, 28 + strings.Length * 4, 0 }.SelectMany(BitConverter.GetBytes).ToArray());
+            xml.Write(((MemoryStream)offsets.BaseStream).ToArray());
+            xml.Write(pool.ToArray());
+            // start tag "manifest" with one attribute package="..." (value: string 2), end tag, end of namespace
+            xml.Write(new[] { 0x00100102, 56, 1, -1, -1, 0, 0x00140014, 1, 0, -1, 1, 2, 0x03000008, 2,
+                0x00100103, 24, 1, -1, -1, 0, 0x00100101, 24, 1, -1, -1, -1 }.SelectMany(BitConverter.GetBytes).ToArray());
+            string path = Path.Combine(Files, Guid.NewGuid().ToString("N") + "-" + name);
+            using (var zip = new ZipFile())
+            {
+                zip.AddEntry("AndroidManifest.xml", ((MemoryStream)xml.BaseStream).ToArray());
+                var dex = new byte[9000];
+                new Random(9000).NextBytes(dex);
+                zip.AddEntry("classes.dex", dex);
+                zip.Save(path);
+            }
+            return path;
         }
 
         public void Dispose()

@@ -8,7 +8,6 @@ using GALTANEX.DeviceSDK.Models;
 using GALTANEX.DeviceService.Exceptions;
 using GALTANEX.DeviceService.Model;
 using GALTANEX.DeviceService.Model.Authority;
-using Ionic.Zip;
 using Xunit;
 using static BWC.Tests.DeviceService.DeviceServiceFixture;
 using Service = GALTANEX.DeviceService.DeviceService;
@@ -100,44 +99,6 @@ namespace BWC.Tests.DeviceService
             var bytes = new byte[length];
             new Random(length).NextBytes(bytes);
             return bytes;
-        }
-
-        /// <summary>
-        /// An APK: a zip holding a binary AndroidManifest.xml whose manifest element names the
-        /// package, and 9000 bytes more, so that it goes to the recorder in three packages.
-        /// </summary>
-        private string Apk(string name, string package)
-        {
-            var strings = new[] { "manifest", "package", package };
-            var pool = new MemoryStream();
-            var offsets = new BinaryWriter(new MemoryStream());
-            foreach (string s in strings)
-            {
-                offsets.Write((int)pool.Length);
-                pool.Write(BitConverter.GetBytes((short)s.Length), 0, 2);
-                byte[] text = Encoding.Unicode.GetBytes(s + "\0");
-                pool.Write(text, 0, text.Length);
-            }
-            while (pool.Length % 4 != 0)
-            {
-                pool.WriteByte(0);
-            }
-            int stringChunk = 28 + strings.Length * 4 + (int)pool.Length;
-            var xml = new BinaryWriter(new MemoryStream());
-            xml.Write(new[] { 0x00080003, 0, 0x001C0001, stringChunk, strings.Length, 0, 0, 28 + strings.Length * 4, 0 }.SelectMany(BitConverter.GetBytes).ToArray());
-            xml.Write(((MemoryStream)offsets.BaseStream).ToArray());
-            xml.Write(pool.ToArray());
-            // start tag "manifest" with one attribute package="..." (value: string 2), end tag, end of namespace
-            xml.Write(new[] { 0x00100102, 56, 1, -1, -1, 0, 0x00140014, 1, 0, -1, 1, 2, 0x03000008, 2,
-                0x00100103, 24, 1, -1, -1, 0, 0x00100101, 24, 1, -1, -1, -1 }.SelectMany(BitConverter.GetBytes).ToArray());
-            string path = Path.Combine(_fixture.Files, Guid.NewGuid().ToString("N") + "-" + name);
-            using (var zip = new ZipFile())
-            {
-                zip.AddEntry("AndroidManifest.xml", ((MemoryStream)xml.BaseStream).ToArray());
-                zip.AddEntry("classes.dex", Bytes(9000));
-                zip.Save(path);
-            }
-            return path;
         }
 
         [Fact]
@@ -309,7 +270,7 @@ namespace BWC.Tests.DeviceService
         public void AppsAreInstalledListedAndUninstalledUnlessTheyConflict()
         {
             File.WriteAllLines(OnRecorder("T100006", "apps.txt"), new[] { "ocean.apk|com.calviria.ocean" });
-            string mpu = Apk("mpu.apk", "com.selrarix.mpu"), police = Apk("police.apk", "com.sc580.policerecorder");
+            string mpu = _fixture.Apk("mpu.apk", "com.selrarix.mpu"), police = _fixture.Apk("police.apk", "com.sc580.policerecorder");
 
             Assert.Equal(103, _service.InstallAPK("T100006", mpu));
             Assert.True(_service.UninstallApk("T100006", Assert.Single(_service.GetApkInfo("T100006"))));

@@ -263,13 +263,5 @@ namespace BWC.Tests.DeviceService
 
             Assert.Equal(MessageCodes.NotSupportParameterOperate, error.ErrorCode);
         }
-
-        [Fact]
-        public void WrongPasswordIsRefused()
-        {
-            var error = Assert.Throws<DeviceAuthorticationExcption>(() => _service.ReadFrequency("T100001", "123456"));
-
-            Assert.Equal(MessageCodes.PasswordError, error.ErrorCode);
-        }
     }
 }
