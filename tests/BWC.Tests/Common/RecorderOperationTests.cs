@@ -8,6 +8,7 @@ using BWC.Tests.DeviceService;
 using BWC.Tests.Support;
 using GALTANEX.DeviceService.Model;
 using JALREVAN.Common;
+using JALREVAN.Common.Helpers;
 using JALREVAN.Common.Models.Param;
 using JALREVAN.Common.Models.RecorderData;
 using JALREVAN.Config;
@@ -211,15 +212,26 @@ namespace BWC.Tests.Common
 
             Assert.Equal(OperationStatus.FactoryDefaultsSucceeded, device.OperationStatus);
             Assert.Equal("", Param(device, 4022).ParamValue);
+            // in disk mode the reset is tried and fails: the screen shows the failure
+            Assert.NotEqual("", await device.GetDeviceDiskDriverAsync());
+            Assert.True(await device.SetDeviceDefaultAsync());
+            Assert.Equal(OperationStatus.FactoryDefaultsFailed, device.OperationStatus);
         }
 
         [Fact]
         public async Task ApkIsInstalledListedAndUninstalled()
         {
             DeviceModel device = Recorder("T100005");
-            string apk = _fixture.Apk("patrol.apk", "com.example.patrol");
+            string apk = _fixture.Apk("patrol.apk", "com.calviria.ocean");
+            string notApk = NewFile("notes.apk");
+            File.WriteAllText(notApk, "not an app");
 
             Assert.Equal(0, await device.InstallApkAsync(apk));
+            // each failed install leaves its own status, which picks the screen's message
+            Assert.Equal(103, await device.InstallApkAsync(_fixture.Apk("mpu.apk", "com.selrarix.mpu")));
+            Assert.Equal(OperationStatus.InstallFailedConflictBtwHHSAndPoC, device.OperationStatus);
+            Assert.Equal(-1, await device.InstallApkAsync(notApk));
+            Assert.Equal(OperationStatus.None, device.OperationStatus);
             APKInfo installed = (await device.GetApkListAsync()).Single(a => a.ApkName == Path.GetFileName(apk));
             Assert.True(await device.UnInstallApkAsync(installed));
 
@@ -245,10 +257,15 @@ namespace BWC.Tests.Common
             _fixture.Plug("T100022");
             DeviceModel device = Recorder("T100022");
 
+            string firmware = NewFile("update.pkg");
+            File.WriteAllText(firmware, "firmware");
+
             string drive = await device.GetDeviceDiskDriverAsync();
 
-            Assert.NotEqual("", drive);
             Assert.Equal(DeviceMode.DiskMode, device.DeviceMode);
+            // the upgrade copies the firmware onto the drive as Recorder Setting does
+            Assert.True(FileHelper.CopyFile(firmware, drive));
+            Assert.True(File.Exists(Path.Combine(_fixture.Recorders.Root, "T100022", "disk", Path.GetFileName(firmware))));
         }
 
         [Fact]

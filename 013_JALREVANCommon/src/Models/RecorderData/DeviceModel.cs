@@ -303,8 +303,9 @@ namespace JALREVAN.Common.Models.RecorderData
         }
 
         /// <summary>
-        /// Restores the recorder's factory settings and reads them. True when it was reset
-        /// (OperationStatus FactoryDefaultsSucceeded, else FactoryDefaultsFailed).
+        /// Restores the recorder's factory settings and reads them. False only when no reset was
+        /// attempted (the recorder is gone); the outcome is in OperationStatus
+        /// (FactoryDefaultsSucceeded or FactoryDefaultsFailed).
         /// </summary>
         public async Task<bool> SetDeviceDefaultAsync()
         {
@@ -313,6 +314,11 @@ namespace JALREVAN.Common.Models.RecorderData
             {
                 string sn = SN;
                 reset = await Task.Run(() => DeviceService.RestoreFactorySetting(sn));
+            }
+            catch (DeviceNotFoundException ex)
+            {
+                LogHelper.Error(string.Format("factory reset {0}: {1}", SN, ex.Message));
+                return false;
             }
             catch (Exception ex)
             {
@@ -323,12 +329,12 @@ namespace JALREVAN.Common.Models.RecorderData
                 await ReadDataAsync();
             }
             OperationStatus = reset ? OperationStatus.FactoryDefaultsSucceeded : OperationStatus.FactoryDefaultsFailed;
-            return reset;
+            return true;
         }
 
         /// <summary>
         /// Installs an APK: 0 when installed, else a failure (-1), or 103 to 106 when an app
-        /// already there conflicts with it (OperationStatus then says which).
+        /// already there conflicts with it (OperationStatus then says which, else it is None).
         /// </summary>
         public async Task<int> InstallApkAsync(string apkPath)
         {
@@ -355,6 +361,9 @@ namespace JALREVAN.Common.Models.RecorderData
                     break;
                 case 106:
                     OperationStatus = OperationStatus.InstallFailedConflictBtwRecordAndHHS;
+                    break;
+                default:
+                    OperationStatus = OperationStatus.None;
                     break;
             }
             return result;
@@ -403,13 +412,15 @@ namespace JALREVAN.Common.Models.RecorderData
         }
 
         /// <summary>
-        /// Switches the recorder to disk mode: its drive, or "" when it did not appear.
+        /// Switches the recorder to disk mode: the path of its mounted volume, or "" when it did
+        /// not appear.
         /// </summary>
         public async Task<string> GetDeviceDiskDriverAsync()
         {
             try
             {
-                return await DeviceService.GetDiskDriveAsync(SN, Password) ?? string.Empty;
+                string volume = await DeviceService.GetDiskDriveAsync(SN, Password);
+                return string.IsNullOrEmpty(volume) ? string.Empty : DeviceService.FindDeviceBySN(SN).DiskVolumePhysicalPath ?? string.Empty;
             }
             catch (Exception ex)
             {
