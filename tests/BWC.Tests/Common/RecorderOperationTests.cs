@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using BWC.Tests.DeviceService;
 using BWC.Tests.Support;
 using GALTANEX.DeviceService.Model;
@@ -124,8 +126,21 @@ namespace BWC.Tests.Common
             Assert.Equal(UIControlType.STAList, hotspots.UIControlType);
             Assert.Equal("office", hotspots.Items.OfType<WifiPwdModel>().First(w => w.Index == 1).SSId);
             Assert.Equal(UIControlType.WorkType, Param(device, 818).UIControlType);
-            Assert.Equal("Alice", device.UserParamModels.Single(p => p.ParamId == ParamIDDefinition.USER_NAME).ParamValue);
-            Assert.False(device.IsSupportedApnSetting());
+            ParamModel userName = device.UserParamModels.Single(p => p.ParamId == ParamIDDefinition.USER_NAME);
+            Assert.Equal("Alice", userName.ParamValue);
+            Assert.True(device.IsSupportedApnSetting());
+            // a language switch names the officer's identity in the new language
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("zh-CN");
+                device.Translate();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal("用户名称", userName.ParamName);
         }
 
         [Fact]
@@ -242,13 +257,25 @@ namespace BWC.Tests.Common
         public async Task ApnFileIsPushedToTheRecorder()
         {
             DeviceModel device = Recorder("T100006");
+            await device.ReadDataAsync();
+            var edits = new Dictionary<int, string> { { 0x1194, "Work" }, { 0x1195, "work.net" }, { 0x119e, "460" }, { 0x119f, "01" } };
+            foreach (ParamModel param in device.APNDetailParamModels.Where(p => edits.ContainsKey(p.ParamId)))
+            {
+                param.ParamValue = edits[param.ParamId];
+            }
+            // Recorder Setting's APN file, made from the edited APN parameters
+            Func<int, string> value = id => device.APNDetailParamModels.Single(p => p.ParamId == id).ParamValue;
             string apn = NewFile("APN_1.xml");
-            File.WriteAllText(apn, "<apns><apn name=\"Work\" apn=\"work.net\" mcc=\"460\" mnc=\"01\" /></apns>");
+            new XElement("apns", new XElement("apn", new XAttribute("name", value(0x1194)), new XAttribute("apn", value(0x1195)),
+                new XAttribute("mcc", value(0x119e)), new XAttribute("mnc", value(0x119f)))).Save(apn);
 
             Assert.True(await device.PushAPNInfoFileAsync(apn));
+            Assert.True(await device.WriteDataAsync());
 
             // The recorder took it as its APN file (type 11) under the name it applies APN settings from.
-            Assert.Equal(File.ReadAllText(apn), File.ReadAllText(Path.Combine(_fixture.Recorders.Root, "T100006", "files", "11", "APN_config.xml")));
+            XElement pushed = XElement.Load(Path.Combine(_fixture.Recorders.Root, "T100006", "files", "11", "APN_config.xml")).Element("apn");
+            Assert.Equal(new[] { "Work", "work.net", "460", "01" }, new[] { "name", "apn", "mcc", "mnc" }.Select(a => (string)pushed.Attribute(a)));
+            Assert.Equal("work.net", Item(_fixture.Service.ReadFrequency("T100006", AdminPassword), 0x1195).RAMValue);
         }
 
         [Fact]
@@ -288,7 +315,12 @@ namespace BWC.Tests.Common
             string path = NewFile("public.tpl");
             _fixture.Service.SaveTemplate(template, path, "");
             Assert.True(Operation.LoadImportedPublicTemplate(path));
-            var personal = new Dictionary<int, string> { { ParamIDDefinition.UserTitle, "Sergeant" } };
+            var personal = new Dictionary<int, string>
+            {
+                { ParamIDDefinition.UserTitle, "Sergeant" }, { ParamIDDefinition.UserLevel, "Second" },
+                { ParamIDDefinition.POC_USER_NAME, "poc7" }, { ParamIDDefinition.POC_USER_PSW, "pocpw" }, { ParamIDDefinition.POC_DOMAIN, "poc.example" },
+                { ParamIDDefinition.DEM_USER_NAME, "dem7" }, { ParamIDDefinition.DEM_USER_PSW, "dempw" }, { ParamIDDefinition.DEM_DOMAIN, "dem.example" },
+            };
 
             Assert.True(Operation.SetZFYInfo("T100003", "Carol", "1203", "G7", "Group Seven"));
             Assert.Equal(1, Operation.WritePersonalData("T100003", personal));
@@ -296,7 +328,9 @@ namespace BWC.Tests.Common
 
             ZFYUserInfo officer = _fixture.Service.GetZFYInfo("T100003", AdminPassword);
             Assert.Equal(new[] { "Carol", "1203", "G7", "Group Seven" }, new[] { officer.UserName, officer.UserNo, officer.UnitNo, officer.UnitName });
-            Assert.Equal("Public", Item(_fixture.Service.ReadFrequency("T100003", AdminPassword), 4022).RAMValue);
+            Template read = _fixture.Service.ReadFrequency("T100003", AdminPassword);
+            Assert.Equal("Public", Item(read, 4022).RAMValue);
+            Assert.Equal(personal.Values, personal.Keys.Select(id => Item(read, id).RAMValue));
         }
     }
 }
