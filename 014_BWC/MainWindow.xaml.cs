@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -77,6 +79,8 @@ namespace BWC
         {
             string culture = (string)((MenuItem)sender).Tag;
             LanguageReader.Load(culture);
+            // The recorders' parameter names follow the current culture, as at the start.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
             Messenger.Default.Send<string>(culture, LanguageToken);
         }
     }
