@@ -315,14 +315,13 @@ namespace JALREVAN.Common.Models.RecorderData
                 string sn = SN;
                 reset = await Task.Run(() => DeviceService.RestoreFactorySetting(sn));
             }
-            catch (DeviceNotFoundException ex)
-            {
-                LogHelper.Error(string.Format("factory reset {0}: {1}", SN, ex.Message));
-                return false;
-            }
             catch (Exception ex)
             {
                 LogHelper.Error(string.Format("factory reset {0}: {1}", SN, ex.Message));
+                if (ex is DeviceNotFoundException)
+                {
+                    return false;
+                }
             }
             if (reset)
             {
