@@ -77,7 +77,11 @@ namespace GALTANEX.DeviceSDK
         /// <returns></returns>       
         public static bool AdminLogin(string deviceIdentity, string password)
         {
-            GetZFYInfo(deviceIdentity, password);
+            ZFY_INFO zfyInfo = GetZFYInfo(deviceIdentity, password);
+            if (string.IsNullOrEmpty(zfyInfo.cSerial))
+            {
+                return false;
+            }
             _adminPassword = password;
             return true;
         }

@@ -48,11 +48,12 @@ namespace BWC.Tests.DeviceSDK
         }
 
         [Fact]
-        public void CalviriaLoginWithAWrongPasswordFails()
+        public void CalviriaLoginFailsWithAWrongPasswordOrNoSuchRecorder()
         {
             var error = Assert.Throws<APIException>(() => CalviriaSDK.AdminLogin(ProductId, "000000"));
 
             Assert.Equal(SDKCodes.CheckPasswordFailed, error.ErrorCode);
+            Assert.False(CalviriaSDK.AdminLogin("CALVIRIA-01A000009", "888888"));
             Assert.True(CalviriaSDK.AdminLogin(ProductId, "888888"));
         }
 
