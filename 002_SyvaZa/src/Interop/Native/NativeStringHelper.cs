@@ -29,8 +29,10 @@ namespace Interop.Native
         public static unsafe string FromNativeString(sbyte* s)
         {
             if (IntPtr.Zero == (IntPtr)s) return null;
-            // Reads up to the first zero byte, decoding with the system ANSI code page.
-            return new string(s);
+            // Reads up to the first zero byte, decoding with the GBK code page.
+            int len = 0;
+            while (s[len] != 0) len++;
+            return new string(s, 0, len, System.Text.Encoding.GetEncoding(936));
         }
     }
 }
