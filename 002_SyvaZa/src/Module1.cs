@@ -1461,7 +1461,7 @@ internal partial class Module1
         }
         // The checksum byte is the two's complement of the sum, so sum + checksum is 0 modulo 256.
         // For example, bytes 16, 32, 5 sum to 53, and the checksum must be 203.
-        if ((byte)(256 - sum) != *(byte*)(recDataLen + (nint)recData - 2))
+        if (recDataLen < 6 || (byte)(256 - sum) != *(byte*)(recDataLen + (nint)recData - 2))
         {
             return -1;
         }
