@@ -24,13 +24,13 @@ namespace App.PnpMonitoring
         {
             try
             {
-                // TimeSpan.MaxValue is the WITHIN polling interval of the event query.
-                WqlEventQuery creationQuery = new WqlEventQuery("__InstanceCreationEvent", TimeSpan.MaxValue, "TargetInstance ISA 'Win32_PnPEntity'");
+                // The TimeSpan argument is the WITHIN polling interval of the event query.
+                WqlEventQuery creationQuery = new WqlEventQuery("__InstanceCreationEvent", TimeSpan.FromSeconds(1), "TargetInstance ISA 'Win32_PnPEntity'");
                 creationWatcher = new ManagementEventWatcher(creationQuery);
                 creationWatcher.EventArrived += new EventArrivedEventHandler(OnDeviceCreated);
                 creationWatcher.Start();
 
-                WqlEventQuery deletionQuery = new WqlEventQuery("__InstanceDeletionEvent", TimeSpan.MaxValue, "TargetInstance ISA 'Win32_PnPEntity'");
+                WqlEventQuery deletionQuery = new WqlEventQuery("__InstanceDeletionEvent", TimeSpan.FromSeconds(1), "TargetInstance ISA 'Win32_PnPEntity'");
                 deletionWatcher = new ManagementEventWatcher(deletionQuery);
                 deletionWatcher.EventArrived += new EventArrivedEventHandler(OnDeviceDeleted);
                 deletionWatcher.Start();
