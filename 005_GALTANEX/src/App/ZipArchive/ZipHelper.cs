@@ -21,6 +21,7 @@ namespace App.ZipArchive
                 return string.Empty;
             }
 
+            bool zipped = false;
             try
             {
                 if (File.Exists(zipPath))
@@ -28,7 +29,7 @@ namespace App.ZipArchive
                     File.Delete(zipPath);
                 }
 
-                if (!Directory.Exists(Path.GetDirectoryName(zipPath)))
+                if (!string.IsNullOrEmpty(Path.GetDirectoryName(zipPath)) && !Directory.Exists(Path.GetDirectoryName(zipPath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(zipPath));
                 }
@@ -53,6 +54,7 @@ namespace App.ZipArchive
                         }                    
                         zip.Save(zipPath);
                     }
+                    zipped = true;
                     return zipPath;
                 }
                 catch (Exception e)
@@ -64,12 +66,15 @@ namespace App.ZipArchive
             }
             finally
             {
-                // The source files are deleted whether or not the zip succeeded, but "@" entries
+                // The source files are deleted only when the zip succeeded, but "@" entries
                 // are not split here, so File.Exists sees the whole string and such sources are
                 // left in place.
-                foreach (var file in files)
+                if (zipped)
                 {
-                    DeleteFile(file);
+                    foreach (var file in files)
+                    {
+                        DeleteFile(file);
+                    }
                 }
             }
         }
