@@ -276,7 +276,10 @@ namespace DeviceAccess
         {
             try
             {
-               return A12API.ReadDeviceDetail<string>(this.DeviceIdentity, CommandCodes.PC_OPERATOR_CODE_GET_FW_VERSION, EncodingType.UTF8, 0);
+                lock (this._syncObject)
+                {
+                    return A12API.ReadDeviceDetail<string>(this.DeviceIdentity, CommandCodes.PC_OPERATOR_CODE_GET_FW_VERSION, EncodingType.UTF8, 0);
+                }
             }
             catch (Exception)
             {
