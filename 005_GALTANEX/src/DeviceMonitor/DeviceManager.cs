@@ -1346,7 +1346,7 @@ namespace DeviceMonitor
         private void UpdateDeviceStatus()
         {
             var dics = GALTANEX.DeviceSDK.SDKS.USBDiskAPI.GetDiskDevicesEx();
-            var volumes = dics.Keys.ToList();
+            var volumes = dics?.Keys.ToList();
 
             if (dics == null || dics.Count == 0)
             {
@@ -1438,6 +1438,7 @@ namespace DeviceMonitor
                 catch (Exception ex)
                 {
                     LogHelper.LogError(string.Format("[AddDiskDrive]DeSerialize Device {0} Error:{1}.", volumeLabel, ex.ToString()));
+                    return false;
                 }
                 AddDevice(device);
             }
@@ -1550,9 +1551,9 @@ namespace DeviceMonitor
                 catch (Exception ex)
                 {
                     LogHelper.LogError(string.Format("[AddDiskDrive]DeSerialize Device {0} Error:{1}.", volumeLabel, ex.ToString()));
+                    return false;
                 }
-                // A load that threw leaves device null, and AddDevice then throws
-                // ArgumentNullException to the caller.
+                // A load that threw rejects the volume, so it is tried again on a later scan.
                 AddDevice(device);
             }
             else
