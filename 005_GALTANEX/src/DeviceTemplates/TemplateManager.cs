@@ -692,6 +692,10 @@ namespace DeviceTemplates
 
             // 获取差异模板描述
             var differentTemplateDescription = descriptions.FirstOrDefault(IsDiffDescription);
+            if (differentTemplateDescription == null)
+            {
+                return ConvertPublicTemplate(context.publicConfig);
+            }
             var pathDifferent = Path.Combine(folder, differentTemplateDescription.Name);
             var diffTemplateConfigOperation = new JsonOperation<DiffTemplateConfig>();
             // 加载差异模板
