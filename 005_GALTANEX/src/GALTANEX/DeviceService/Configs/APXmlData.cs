@@ -130,11 +130,10 @@ namespace GALTANEX.DeviceService.Configs
                     valueStr = param.Value;
                 }
                 element.SetAttributeValue(AttributeId, param.Id);
-                // SetAttributeValue removes the attribute when given null. A null NameCN or NameEN
-                // therefore writes no attribute, and GetDBParams then fails when it reads this
-                // file back.
-                element.SetAttributeValue(AttributeNameCN, param.NameCN);
-                element.SetAttributeValue(AttributeNameEN, param.NameEN);
+                // SetAttributeValue removes the attribute when given null, so null names are
+                // written as empty strings and GetDBParams can read this file back.
+                element.SetAttributeValue(AttributeNameCN, param.NameCN ?? string.Empty);
+                element.SetAttributeValue(AttributeNameEN, param.NameEN ?? string.Empty);
                 element.SetAttributeValue(AttributeValue, valueStr);
                 collection.Add(element);
             }
@@ -175,8 +174,8 @@ namespace GALTANEX.DeviceService.Configs
                     element.SetAttributeValue(AttributeId, param.Id);
                     // Null names are written as empty strings here so the attributes always exist
                     // and GetDBList can read the file back.
-                    element.SetAttributeValue(AttributeNameCN, param.NameCN == null ? string.Empty : param.NameCN);
-                    element.SetAttributeValue(AttributeNameEN, param.NameEN == null ? string.Empty : param.NameEN);
+                    element.SetAttributeValue(AttributeNameCN, param.NameCN ?? string.Empty);
+                    element.SetAttributeValue(AttributeNameEN, param.NameEN ?? string.Empty);
                     element.SetAttributeValue(AttributeValue, param.Value == null ? string.Empty : param.Value);
                     dbParamCollectionElement.Add(element);
                 }
