@@ -1822,14 +1822,15 @@ namespace GALTANEX.DeviceService
         public void Dispose()
         {
             // Dispose only releases the scanner when the service is registered.
-            // isScanServiceRegisted is not reset here, so a later re-registration skips creating a
-            // new scanner.
+            // isScanServiceRegisted is reset here, so a later re-registration creates a new
+            // scanner.
             if (!isRegisted)
             {
                 return;
             }
 
             this.scanner.Dispose();
+            this.isScanServiceRegisted = false;
             this.isRegisted = false;
         }
         /// <summary>
