@@ -169,9 +169,10 @@ namespace GALTANEX.DeviceService.Extensions
       BinaryWriter bw = null;
       FileStream tempfs = null;
       BinaryReader br = null;
+      string fileTemp = null;
       try
       {
-        string fileTemp = Path.GetTempFileName();
+        fileTemp = Path.GetTempFileName();
         fs = new FileStream(fileTemp, FileMode.Truncate);
         bw = new BinaryWriter(fs);
         //分步读取
@@ -209,6 +210,7 @@ namespace GALTANEX.DeviceService.Extensions
         if (bw != null) bw.Close();
         if (tempfs != null) tempfs.Close();
         if (br != null) br.Close();
+        if (fileTemp != null) File.Delete(fileTemp);
       }
     }
 
