@@ -41,7 +41,8 @@ namespace GALTANEX.DeviceService.Extensions
 
                         // Waits at most 5 s. A process that runs longer is left running, and only
                         // the lines read so far are returned.
-                        process.WaitForExit(5000);
+                        if (process.WaitForExit(5000))
+                            process.WaitForExit();
                         process.CancelErrorRead();
                         process.CancelOutputRead();
                         process.OutputDataReceived -= new DataReceivedEventHandler(OnDataReceived);
@@ -65,7 +66,8 @@ namespace GALTANEX.DeviceService.Extensions
         private static void OnDataReceived(object sender, DataReceivedEventArgs e)
         {
             if(!string.IsNullOrWhiteSpace(e.Data))
-                outputLines.Add(e.Data);
+                lock (outputLines)
+                    outputLines.Add(e.Data);
         }
     }
 }
