@@ -51,7 +51,7 @@ namespace GALTANEX.DeviceService.Extensions.SerializerOperation
 
                 // Creates a missing parent folder before the file is opened, because FileStream
                 // does not create folders.
-                if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+                if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 }
@@ -108,7 +108,7 @@ namespace GALTANEX.DeviceService.Extensions.SerializerOperation
             if (string.IsNullOrEmpty(filePath)) { throw new ArgumentNullException("filePath"); }
             if (model == null) { throw new ArgumentNullException("model"); }
 
-            if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             }
