@@ -20,6 +20,7 @@ namespace GALTANEX.DeviceService.Model
         protected const int HeartBeatIntervelTimeSpan = 2000;               //心跳命令发送间隔
         protected const int HeartBeatIntervelTimes = 3;                     //3次心跳失败则与设备断开连接，重新建立连接
         protected int HeatBeatTimeoutTimes = 0;                             //记录心跳的失败次数
+        private Timer mRefreshTimer;
         #endregion
 
         protected bool _colsing = false;
@@ -195,9 +196,9 @@ namespace GALTANEX.DeviceService.Model
             try
             {
                 // One-shot timer (period -1) that fires once after 2000 ms; RefreshDevice re-arms
-                // it, which makes the heartbeat repeat. The timer is held only by a local
-                // variable.
-                Timer timer = new Timer(RefreshDevice, null, HeartBeatIntervelTimeSpan, -1);
+                // it, which makes the heartbeat repeat. The timer is held by a field so it
+                // stays alive until it fires.
+                mRefreshTimer = new Timer(RefreshDevice, null, HeartBeatIntervelTimeSpan, -1);
             }
             catch (Exception e)
             {
