@@ -49,14 +49,14 @@ namespace GALTANEX.DeviceService.Model
                 return true;
             }
 
-            // Each row's own result is ignored, so this always reports success even if a row
-            // fails.
+            // Every row is read; the result is false if any row fails.
+            bool result = true;
             for (int i = 0; i < RowParams.Count; i++)
             {
-                RowParams[i].ReadParamData(sn);
+                if (!RowParams[i].ReadParamData(sn)) result = false;
             }
 
-            return true;
+            return result;
         }
 
         /// <summary>
@@ -77,12 +77,13 @@ namespace GALTANEX.DeviceService.Model
             {
                 return true;
             }
-            // As with reading, row failures are not passed up; the method always returns true.
+            // As with reading, every row is written; the result is false if any row fails.
+            bool result = true;
             for (int i = 0; i < RowParams.Count; i++)
             {
-                RowParams[i].WriteParamData(sn);
+                if (!RowParams[i].WriteParamData(sn)) result = false;
             }
-            return true;
+            return result;
         }
 
         /// <summary>
