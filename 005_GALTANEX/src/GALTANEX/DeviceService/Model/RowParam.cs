@@ -54,12 +54,13 @@ namespace GALTANEX.DeviceService.Model
         /// <param name="sn"></param>
         public virtual bool WriteParamData(string sn)
         {
-            // Item results are ignored, so a row always reports success.
+            // Every item is written; the row reports success only if all items succeed.
+            bool result = true;
             foreach (RowParamItem param in RowParamItem)
             {
-                param.WriteParamData(sn);
+                if (!param.WriteParamData(sn)) result = false;
             }
-            return true;
+            return result;
         }
 
         /// <summary>
@@ -68,11 +69,13 @@ namespace GALTANEX.DeviceService.Model
         /// <param name="sn"></param>
         public virtual bool ReadParamData(string sn)
         {
+            // Every item is read; the row reports success only if all items succeed.
+            bool result = true;
             foreach (RowParamItem param in RowParamItem)
             {
-                param.ReadParamData(sn);
+                if (!param.ReadParamData(sn)) result = false;
             }
-            return true;
+            return result;
         }
 
         /// <summary>
