@@ -138,9 +138,9 @@ namespace GALTANEX.DeviceService.Model
         {
             try
             {
-                // The SerialPort is created once and reused; later calls keep the settings from
-                // the first Open.
-                if (serialPort == null)
+                // The SerialPort is created once and reused until Close; later calls keep the
+                // settings from the Open that created it.
+                if (serialPort == null || isDispose)
                 {
                     CreateSerialPortObj(portname, baudRate, parity, dataBits, stopBit, handShake);
                 }
