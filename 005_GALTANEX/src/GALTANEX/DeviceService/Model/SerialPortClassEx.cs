@@ -65,6 +65,8 @@ namespace GALTANEX.DeviceService.Model
                     return false;
                 }
 
+                this.mIsDisposed = false;
+
                // Timeouts must be set before any read or write; with 1000 ms constants and zero
                // multipliers, each ReadFile or WriteFile waits at most about one second regardless
                // of length.
@@ -76,19 +78,18 @@ namespace GALTANEX.DeviceService.Model
                 // read sees only new data.
                 Kernel32.PurgeComm(this.mHandle, (int)PurgeFlags.PurgeTxaher | (int)PurgeFlags.PurgeTxclear | (int)PurgeFlags.PurgeRxaher | (int)PurgeFlags.PurgeRxclear);
                
+                // The flag is set before StartListening, since the reader thread exits at once if it
+                // sees IsOpen false.
+                this.mIsOpened = true;
+
                 // 开始监听数据
                 this.StartListening();
-
-                // The flag is set after StartListening, but the reader thread exits at once if it
-                // sees IsOpen false; it can therefore end before this assignment runs.
-                this.mIsOpened = true;
             }
             catch (Exception ex)
             {
                 LogHelper.LogError(string.Format("{0} - {1}  error message:{2}",
                     this.GetType(), MethodBase.GetCurrentMethod().Name, ex.ToString()));
-                // Close marks the object disposed, so this instance cannot be reopened after a
-                // failed Open.
+                // Close marks the object disposed; a later successful Open clears that mark.
                 this.Close();
                 return false;
             }
@@ -135,9 +136,19 @@ namespace GALTANEX.DeviceService.Model
             dcb.Flags |= (UInt32)dTRControl << 4;
             dcb.Flags |= (UInt32)rtsControl << 12;
 
+            // Bit 2 is fOutxCtsFlow; bits 8 and 9 are fOutX and fInX for XON/XOFF flow control.
+            if (handShake == Handshake.RequestToSend || handShake == Handshake.RequestToSendXOnXOff)
+            {
+                dcb.Flags |= 0x04;
+            }
+            if (handShake == Handshake.XOnXOff || handShake == Handshake.RequestToSendXOnXOff)
+            {
+                dcb.Flags |= 0x0300;
+            }
+
             dcb.Parity = (byte)parity;
             dcb.ByteSize = (byte)dataBits;
-            dcb.StopBits = (byte)stopBit;
+            dcb.StopBits = (byte)(stopBit == StopBits.Two ? 2 : stopBit == StopBits.OnePointFive ? 1 : 0);
 
             // 设置参数
             SetCommState(ref dcb);
@@ -228,8 +239,7 @@ namespace GALTANEX.DeviceService.Model
         /// </summary>
         public override void Close()
         {                    
-            // Close runs at most once per instance; a later Open still succeeds at the OS level
-            // but Send returns false afterwards.
+            // Close runs at most once per successful Open; Open clears the disposed flag.
             if(this.mIsDisposed)
             {
                 return;
