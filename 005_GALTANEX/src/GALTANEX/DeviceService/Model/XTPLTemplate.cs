@@ -80,8 +80,7 @@ namespace GALTANEX.DeviceService.Model
             template.param_infos.ForEach(item =>
             {
                 // Opcodes are stored scrambled in the file. They are unscrambled here so XTemplate
-                // always holds plain codes. BuildFromTemplate stores encoded codes instead, so the
-                // in-memory form depends on which method filled it.
+                // always holds plain codes, the same form BuildFromTemplate stores.
                 item.opcode = DecodeOpcode(item.opcode);
             });
             this.XTemplate = template;
@@ -171,9 +170,8 @@ namespace GALTANEX.DeviceService.Model
                     , this.GetType().ToString(), MethodInfo.GetCurrentMethod().Name, Code, cParam.ParamId, cParam.ParamId));
                     return;
                 }
-                // The opcode is scrambled before storage, the same way SaveToFile expects to write
-                // it.
-                t.opcode = EncodeOpcode((ushort)Code);
+                // The opcode is held plain in memory. SaveToFile scrambles it only when writing.
+                t.opcode = (ushort)Code;
                 t.id = cParam.ParamId;
                 // Numbers are stored as strings so they fit XML attributes. ConvertValue parses
                 // them back according to argN_value_type, where 0 is cast to ValueType.
@@ -212,7 +210,7 @@ namespace GALTANEX.DeviceService.Model
                     , this.GetType().ToString(), MethodInfo.GetCurrentMethod().Name, Code, cParam.ParamId, cParam.ParamId));
                     return;
                 }
-                t.opcode = EncodeOpcode((ushort)Code);
+                t.opcode = (ushort)Code;
                 t.id = cParam.ParamId;
                 // arg1 carries the key id in one byte, and arg2 and arg3 stay unused.
                 t.arg1 = ""+ cParam.PKeyId;
@@ -238,7 +236,7 @@ namespace GALTANEX.DeviceService.Model
                     , this.GetType().ToString(), MethodInfo.GetCurrentMethod().Name, Code, cParam.ParamId, cParam.ParamId));
                     return;
                 }
-                t.opcode = EncodeOpcode((ushort)Code);
+                t.opcode = (ushort)Code;
                 t.id = cParam.ParamId;
                 // Only arg2 is set here; arg1 keeps its default length of -1 and adds no bytes.
                 t.arg2 = "" + cParam.SeriaNumber;
@@ -281,7 +279,7 @@ namespace GALTANEX.DeviceService.Model
                     , this.GetType().ToString(), MethodInfo.GetCurrentMethod().Name, Code, cParam.ParamId, cParam.ParamId));
                     return;
                 }
-                t.opcode = EncodeOpcode((ushort)Code);
+                t.opcode = (ushort)Code;
                 t.id = cParam.ParamId;
                 t.value = cParam.RAMValue;
                 t.value_type = (int)cParam.ValueType;
@@ -310,6 +308,17 @@ namespace GALTANEX.DeviceService.Model
         {
             return (ushort)(opCode ^ 40347);
         }
+
+        private void ConvertOpcodes(Func<ushort, ushort> convert)
+        {
+            if (this.XTemplate == null || this.XTemplate.param_infos == null)
+                return;
+            foreach (var item in this.XTemplate.param_infos)
+            {
+                if (item != null)
+                    item.opcode = convert(item.opcode);
+            }
+        }
         #endregion
 
         #region 保存模板
@@ -331,9 +340,17 @@ namespace GALTANEX.DeviceService.Model
                     Namespaces = namespaces,
                     UseAesEncript = _useAesEncript
                 };
-                // XTemplate is written exactly as held, so its opcodes must be in scrambled form.
-                // A template loaded through LoadFromFile holds plain opcodes at this point.
-                xmlOpt.InitToDocument(filePath, this.XTemplate);
+                // XTemplate holds plain opcodes. They are scrambled only for writing and restored
+                // afterwards.
+                ConvertOpcodes(EncodeOpcode);
+                try
+                {
+                    xmlOpt.InitToDocument(filePath, this.XTemplate);
+                }
+                finally
+                {
+                    ConvertOpcodes(DecodeOpcode);
+                }
                 return true;
             }
             catch (Exception ex)
