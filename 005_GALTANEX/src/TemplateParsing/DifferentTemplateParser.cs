@@ -119,13 +119,22 @@ namespace TemplateParsing
                 return string.Empty;
             }
            
-            // The AP file is written to a fixed path under FolderPath, so two concurrent saves
-            // write the same file.
-            var apPath = Path.Combine(DifferentTemplate.FolderPath, apFileName);
-            GALTANEX.DeviceService.Configs.APXmlData.SaveApXmlData(diffTemplate.DBParams, apPath);
+            // The AP file is written into its own GUID-named folder under FolderPath, so
+            // concurrent saves do not write the same file.
+            var taskName = Path.Combine(DifferentTemplate.FolderPath, Guid.NewGuid().ToString());
+            FileHelper.EnsureDirectory(taskName);
+            try
+            {
+                var apPath = Path.Combine(taskName, apFileName);
+                GALTANEX.DeviceService.Configs.APXmlData.SaveApXmlData(diffTemplate.DBParams, apPath);
             
-            // The package is rebuilt holding just the AP file.
-            ZipHelper.CreateZip(templatePath, new string[] { apPath });
+                // The package is rebuilt holding just the AP file.
+                ZipHelper.CreateZip(templatePath, new string[] { apPath });
+            }
+            finally
+            {
+                FileHelper.DeleteFolder(taskName, true);
+            }
   
             return templatePath;
         }
