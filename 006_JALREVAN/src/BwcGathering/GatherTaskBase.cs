@@ -297,6 +297,7 @@ namespace BwcGathering
                         this.AddFailedFile(item);
                         result = GatherFileState.ReportToIDSFailed;
                         AppLogger.LogInfo(string.Format("[StartGatheringBWCData] report failed:{0}", item.GetFileDetail().SourceFile));
+                        this.failedCount = 0;
                         break;
                     }
                 }
