@@ -154,7 +154,7 @@ namespace FileOperations
                     msg.msgcode = JALREVAN.StructInfo.TaskExecutedStatusCodes.CopyFileIOError.ToString();
                     msg.errcode = GetStatusCode().ToString();
 
-                    erroCode = JsonHelper.SerializeMsgCode(msg);
+                    erroCode = showErrorCode ? JsonHelper.SerializeMsgCode(msg) : msg.msgcode;
                 }
                 else
                 {
@@ -162,7 +162,7 @@ namespace FileOperations
                     msg.msgcode = JALREVAN.StructInfo.TaskExecutedStatusCodes.DeleteFileIOError.ToString();
                     msg.errcode = GetStatusCode().ToString();
 
-                    erroCode = JsonHelper.SerializeMsgCode(msg);
+                    erroCode = showErrorCode ? JsonHelper.SerializeMsgCode(msg) : msg.msgcode;
                 }
 
             }
