@@ -114,16 +114,9 @@ namespace JALREVAN.WsJalrevanG10.Commom
             }
             try
             {
-                // Starting again for a device already tracked resets its entry and starts another
-                // loop, so two loops can run for one device.
-                if(cochs.ContainsKey(sn))
-                {
-                    cochs[sn] =0;
-                }
-                else
-                {
-                    cochs.TryAdd(sn, 0);
-                }
+                // Starting again for a device already tracked moves its entry to a new generation,
+                // so the earlier loop ends and only the new one keeps running.
+                cochs.AddOrUpdate(sn, 0, (k, old) => old + 1);
                 this.StartSendHeartbeatThread(sn);
             }
             catch (Exception ex)
@@ -136,13 +129,15 @@ namespace JALREVAN.WsJalrevanG10.Commom
         public void StartSendHeartbeatThread(string sn)
         {
             AppLogger.LogInfo(string.Format("[StartSendHeartbeatThread] send heartbeat to device {0}, loop in 10 seconds", sn));
+            int gen;
+            cochs.TryGetValue(sn, out gen);
             Task.Factory.StartNew
             (
                 () =>
                 {
-                    // A loop runs until everything is stopped or the device's entry is removed,
-                    // sending about every 5 seconds plus the send time.
-                    while (this.running && cochs.ContainsKey(sn))
+                    // A loop runs until everything is stopped or the device's entry is removed or
+                    // replaced, sending about every 5 seconds plus the send time.
+                    while (this.running && IsCurrentLoop(sn, gen))
                     {
                         DateTime t = DateTime.Now;
                         AppLogger.LogDebug(string.Format("[StartSendHeartbeatThread] begin send heartbeat to device:{0}", sn));
@@ -159,11 +154,20 @@ namespace JALREVAN.WsJalrevanG10.Commom
                         Sleep(sn, 5000);
                     }
                     AppLogger.LogInfo(string.Format("[StartSendHeartbeatThread] quit send heartbeat to device {0}", sn));
+                    int now;
+                    if (cochs.TryGetValue(sn, out now) && now != gen)
+                        return;
                     SendStopHeartbeatToDevice(sn);
                     AppLogger.LogInfo(string.Format("[StartSendHeartbeatThread] send stop heartbeat to device {0} when quit send heartbeat loop.", sn));
                 },
                 TaskCreationOptions.LongRunning
             );
+        }
+
+        private bool IsCurrentLoop(string sn, int gen)
+        {
+            int cur;
+            return cochs.TryGetValue(sn, out cur) && cur == gen;
         }
 
         private void Sleep(string sn,int msSec)
