@@ -1424,6 +1424,8 @@ namespace JALREVAN.WsJalrevanService
                                     AppLogger.LogError(
                                         $"[SetTaskGaInfo] device:{GetDeviceLogStr(pTaskInfo.TEI)} switch to disk mode failed.");
                                     HeartbeatManager.Instance.StopSendHeartbeatTo(device.SN);
+                                    ReportGaStatus(pTaskInfo, TaskStateCodes.TaskExecutedFailure, 0,
+                                        TaskExecutedStatusCodes.DataGatheringSwitchDiskModeFailure);
                                     return;
                                 }
                             }
@@ -3206,11 +3208,26 @@ namespace JALREVAN.WsJalrevanService
                         var ex = e as DeviceServiceException;
                         AppLogger.LogError(
                             $"[GetDeviceDiskDrive]Get device {sn} disk drive failed :{ex.ToString()}");
-                        // Only an SetMSDCFailed code produces a status report to the host. Other
-                        // service errors are logged and treated as handled, so they return an
-                        // empty drive with no callback.
+                        // An SetMSDCFailed code produces a mode-switch failure report to the host.
+                        // Other service errors report a disk-drive failure and are treated as
+                        // handled, so they return an empty drive.
                         if (ex.ErrorCode != MessageCodes.SetMSDCFailed)
                         {
+                            switch (taskType)
+                            {
+                                case 0:
+                                    ReportGaStatus((TaskGaInfo) taskInfo,
+                                        TaskStateCodes.TaskExecutedFailure, 0,
+                                        TaskExecutedStatusCodes.DataGatheringGetDiskDriveFailure);
+                                    break;
+                                case 1:
+                                    ReportFwStatus((TaskFwInfo) taskInfo, TaskStateCodes.TaskExecutedFailure, 0,
+                                        TaskExecutedStatusCodes.UpgradeFailureGetDiskDriveFailure);
+                                    break;
+                                default:
+                                    break;
+                            }
+
                             return true;
                         }
 
