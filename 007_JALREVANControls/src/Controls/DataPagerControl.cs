@@ -368,7 +368,7 @@ namespace JALREVAN.Controls.Controls
             }
             else if (showCount % 2 == 0)
             {
-                for (int i = CurrentPage - helldle - 1; i <= CurrentPage + helldle; i++)
+                for (int i = CurrentPage - helldle + 1; i <= CurrentPage + helldle; i++)
                 {
                     itemSource.Add(new PagerData(i, this));
                 }
