@@ -18,15 +18,19 @@ namespace JALREVAN.Controls
 
         private void ShowByTime()
         {
+            var showTime = ShowTime;
             Task.Factory.StartNew(() =>
                {
-                   if (ShowTime > 0)
+                   if (showTime > 0)
                    {
-                       Thread.Sleep(ShowTime);
+                       Thread.Sleep(showTime);
                    }
                    this.Dispatcher.Invoke(() =>
                    {
-                       this.Visibility = Visibility.Visible;
+                       if (AllowShow)
+                       {
+                           this.Visibility = Visibility.Visible;
+                       }
 
                    });
                });
