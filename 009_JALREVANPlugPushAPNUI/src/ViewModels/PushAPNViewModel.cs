@@ -419,9 +419,9 @@ namespace JALREVAN.Plug.PushAPN.UI.ViewModels
             ApnInfoViewModel vo = obj as ApnInfoViewModel;
             if (vo == null) return;
             if (CMessageBox.Show(LanguageReader.GetValue("IsDelete"), LanguageReader.GetValue("Delete"), CMessageBoxButton.OKCancel) == CMessageBoxResult.Cancel) return;
-            // Matches by Apn value rather than by reference. With duplicate Apn values, the first
-            // match in the list is the one removed.
-            var toDelete = APNInfoList.FirstOrDefault(d => d.Apn == vo.Apn);
+            // Matches by reference, so the chosen entry is the one removed even when Apn values
+            // are duplicated.
+            var toDelete = APNInfoList.FirstOrDefault(d => ReferenceEquals(d, vo));
             if (toDelete != null)
             {
                 APNInfoList.Remove(toDelete);
