@@ -143,6 +143,7 @@ namespace JALREVAN.Plug.PushWriteFrequency.UI.ViewModels
         /// </summary>
         private void OnSearch()
         {
+            this.CurrentIndex = 1;
             this.ShowItemsInPage();
         }
 
