@@ -49,8 +49,8 @@ namespace JALREVAN.Plug.RecorderSetting.UI.Views
         }
 
         /// <summary>
-        /// Pages hold five users each, so page 2 shows items 6 to 10. The counter i numbers items
-        /// in the order the filter is asked about them, starting at 1.
+        /// Pages hold five users each, so page 2 shows items 6 to 10. Items are numbered by their
+        /// position in the source collection, starting at 1.
         /// </summary>
         private void DataPagerControl_PageChanged_1(object sender, EventArgs e)
         {
@@ -58,19 +58,10 @@ namespace JALREVAN.Plug.RecorderSetting.UI.Views
             int rangeMinNo = 5 * (curPaper.CurrentPage - 1) + 1;
             int rangeMaxNo = 5 * (curPaper.CurrentPage);
             System.ComponentModel.ICollectionView view = CollectionViewSource.GetDefaultView(this.unWritedUserList.ItemsSource);
-            int i = 1;
             view.Filter = delegate(object obj)
             {
-                if (i >= rangeMinNo && i <= rangeMaxNo)
-                {
-                    i++;
-                    return true;
-                }
-                else
-                {
-                    i++;
-                    return false;
-                }
+                int i = IndexInSource(view.SourceCollection, obj);
+                return i >= rangeMinNo && i <= rangeMaxNo;
             };
         }
 
@@ -83,20 +74,25 @@ namespace JALREVAN.Plug.RecorderSetting.UI.Views
             int rangeMinNo = 5 * (curPaper.CurrentPage - 1) + 1;
             int rangeMaxNo = 5 * (curPaper.CurrentPage);
             System.ComponentModel.ICollectionView view = CollectionViewSource.GetDefaultView(this.writedUserList.ItemsSource);
-            int i = 1;
             view.Filter = delegate(object obj)
             {
-                if (i >= rangeMinNo && i <= rangeMaxNo)
-                {
-                    i++;
-                    return true;
-                }
-                else
-                {
-                    i++;
-                    return false;
-                }
+                int i = IndexInSource(view.SourceCollection, obj);
+                return i >= rangeMinNo && i <= rangeMaxNo;
             };
+        }
+
+        private static int IndexInSource(System.Collections.IEnumerable source, object obj)
+        {
+            int n = 1;
+            foreach (var item in source)
+            {
+                if (Equals(item, obj))
+                {
+                    return n;
+                }
+                n++;
+            }
+            return -1;
         }
     }
 }
