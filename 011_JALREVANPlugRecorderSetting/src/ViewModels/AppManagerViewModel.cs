@@ -201,15 +201,24 @@ namespace JALREVAN.Plug.RecorderSetting.ViewModels
             }
 
             CMessageBoxResult messageBoxResult = CMessageBox.Show(string.Format(LanguageReader.GetValue("UninstallApkConfirmation"), apk.ApkName), LanguageReader.GetValue("Tip"), CMessageBoxButton.YesNo, CMessageBoxImage.None);
-            if (messageBoxResult == CMessageBoxResult.Yes)
+            try
             {
-                // The result is not checked. The reload that follows is what shows whether the app
-                // was removed.
-                bool result = await deviceModel.UnInstallApkAsync(apk);
-                await OnLoadAppCommandAsync();
+                if (messageBoxResult == CMessageBoxResult.Yes)
+                {
+                    // The result is not checked. The reload that follows is what shows whether the app
+                    // was removed.
+                    bool result = await deviceModel.UnInstallApkAsync(apk);
+                    await OnLoadAppCommandAsync();
+                }
             }
-
-            bUninstalling = false;
+            catch (Exception e)
+            {
+                LogHelper.Error(e.ToString());
+            }
+            finally
+            {
+                bUninstalling = false;
+            }
         }
 
         private bool CanUnInstall(object arg)
