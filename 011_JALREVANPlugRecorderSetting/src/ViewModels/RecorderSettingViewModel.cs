@@ -668,6 +668,8 @@ namespace JALREVAN.Plug.RecorderSetting.ViewModels
                       // tells SaveTemplateAsync that no APN file is included.
                       bool result = ApnInfoToFile(ApnConfigFilePathTemp);
                       bool isOk = await CurrentDeviceModel.SaveTemplateAsync(saveFilePath, result ? ApnConfigFilePathTemp : "");
+                      if (!isOk)
+                          throw new Exception("SaveTemplateAsync returned false.");
 
                       if (_isOutputXtplTemplate)
                       {
@@ -676,7 +678,9 @@ namespace JALREVAN.Plug.RecorderSetting.ViewModels
                           // altered too.
                           string xtplFilePath = saveFilePath.Replace(System.IO.Path.GetExtension(saveFilePath), ".xtpl");
 
-                          await CurrentDeviceModel.SaveTemplateAsync(xtplFilePath, result ? ApnConfigFilePathTemp : "");
+                          isOk = await CurrentDeviceModel.SaveTemplateAsync(xtplFilePath, result ? ApnConfigFilePathTemp : "");
+                          if (!isOk)
+                              throw new Exception("SaveTemplateAsync returned false.");
                       }
                       CMessageBox.Show
                       (
@@ -1551,8 +1555,10 @@ namespace JALREVAN.Plug.RecorderSetting.ViewModels
         {
             try
             {
-                // The file is rewritten on every push. SendAPNFile then checks that it exists, so
-                // an empty APN set leaves whatever file is already on disk to be pushed.
+                // The file is removed and rewritten on every push. SendAPNFile then checks that it
+                // exists, so an empty APN set leaves no file and the push fails.
+                if (File.Exists(ApnConfigFilePath))
+                    File.Delete(ApnConfigFilePath);
                 if (ApnInfoToFile(ApnConfigFilePath))
                 {
                     return await SendAPNFile(ApnConfigFilePath);
@@ -1890,7 +1896,7 @@ namespace JALREVAN.Plug.RecorderSetting.ViewModels
 
                     Messenger.Default.Send<bool>(true, MessengerToken.IsProgmaming);
                     // Power off applies only to a real device. For the batch entry the overlay
-                    // raised above is never cleared here.
+                    // raised above is cleared at once.
                     if (CurrentDeviceModel.SeqNum > 0)
                     {
                         bool result = await Task.Run<bool>(() => PowerOff());
@@ -1909,6 +1915,10 @@ namespace JALREVAN.Plug.RecorderSetting.ViewModels
                             message2.Icon = MessageBoxImage.Error;
                             Messenger.Default.Send(message2, Token.MessageBox);
                         }
+                    }
+                    else
+                    {
+                        Messenger.Default.Send<bool>(false, MessengerToken.IsProgmaming);
                     }
                 }
             });
