@@ -21,7 +21,7 @@ namespace JALREVAN.Config.SerializerOperation
         public void InitToDocument(string filePath, T value)
         {
             //确保路径存在
-            if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             }
@@ -50,7 +50,7 @@ namespace JALREVAN.Config.SerializerOperation
         public void InitToBinaryDocument(string filePath, T value)
         {
             //确保路径存在
-            if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             }

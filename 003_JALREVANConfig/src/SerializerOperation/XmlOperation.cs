@@ -18,7 +18,7 @@ namespace JALREVAN.Config.SerializerOperation
         public void InitToDocument(string filePath, T model)
         {
             //确保路径存在
-            if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             }
