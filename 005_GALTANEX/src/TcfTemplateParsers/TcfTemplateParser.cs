@@ -135,9 +135,9 @@ namespace TcfTemplateParsers
             if (string.IsNullOrEmpty(tplSavePath))
                 return string.Empty;
 
-            // The readme is written to a fixed name in the shared folder, so saves running at the
-            // same time overwrite each other's readme.
-            var readMeFilePath = Path.Combine(CommonTemplate.FolderPath, ReadMeFileName);
+            // The readme is written into this save's own Guid-named staging folder, so saves
+            // running at the same time do not write the same file.
+            var readMeFilePath = Path.Combine(CommonTemplate.FolderPath, tplTempFileName, ReadMeFileName);
             var serializer = new XmlOperation<TCFReadMe>();
 
             // An existing readme is kept as loaded; only a template that has none gets defaults
@@ -157,7 +157,7 @@ namespace TcfTemplateParsers
             ZipHelper.CreateZip(templatePath, new string[] { tplSavePath, readMeFilePath });
 
             // This removes the Guid-named staging folder the base save created under FolderPath;
-            // the tpl file and readme outside that folder are not deleted here.
+            // the tpl file outside that folder is not deleted here.
             FileHelper.DeleteFolder(Path.Combine(CommonTemplate.FolderPath, tplTempFileName), true);
 
             return templatePath;
