@@ -1,5 +1,5 @@
 using GALTANEX.DeviceService.TemplateResolution;
-using KYOqK6uk2xwPZgguE3H;
+using XtplTemplateParsers;
 using TcfTemplateParsers;
 using TemplateParsers;
 using TemplateParsing;

@@ -10,7 +10,6 @@ using FileGathering.Models;
 using FileGathering;
 using FileHandlerFactories;
 using Logging;
-using yyZRprGY8I5lRBcqjblB;
 
 namespace BwcGathering
 {

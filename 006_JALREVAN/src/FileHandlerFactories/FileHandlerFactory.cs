@@ -11,20 +11,20 @@ namespace FileHandlerFactories {
         /// Maps each destination kind to its gatherer; every one of them is given the same USB
         /// mount directory as its root.
         /// </summary>
-        internal static FileGathering.IFileGatherer CreateHandler(yyZRprGY8I5lRBcqjblB.DestinationOptions devCate, string usbMountDir) {
+        internal static FileGathering.IFileGatherer CreateHandler(FileGathering.DestinationOptions devCate, string usbMountDir) {
             switch (devCate) {
-                case yyZRprGY8I5lRBcqjblB.DestinationOptions.Metas:
+                case FileGathering.DestinationOptions.Metas:
                     return new Gathering.Meta.MetaFileGatherer(usbMountDir);
-                case yyZRprGY8I5lRBcqjblB.DestinationOptions.Media:
+                case FileGathering.DestinationOptions.Media:
                     return new DefaultFileHandling.DefaultFileHandler(usbMountDir);
-                case yyZRprGY8I5lRBcqjblB.DestinationOptions.Log:
-                    return new qYGCUjGSkI6oXr7VVMBB.DefaultGatherer(usbMountDir);
-                case yyZRprGY8I5lRBcqjblB.DestinationOptions.Gps:
-                    return new Ru5S5jGSBWOC5i4qgid8.TimestampedGatherer(usbMountDir);
-                case yyZRprGY8I5lRBcqjblB.DestinationOptions.Gpx:
+                case FileGathering.DestinationOptions.Log:
+                    return new Gathering.Log.DefaultGatherer(usbMountDir);
+                case FileGathering.DestinationOptions.Gps:
+                    return new Gathering.Gps.TimestampedGatherer(usbMountDir);
+                case FileGathering.DestinationOptions.Gpx:
                     return new GpxFileHandling.GpxFileHandler(usbMountDir);
-                case yyZRprGY8I5lRBcqjblB.DestinationOptions.MetaXml:
-                    return new bIL72XGYmQM9hpllSJ4p.SimpleGatherer(usbMountDir);
+                case FileGathering.DestinationOptions.MetaXml:
+                    return new Gathering.MetaXml.SimpleGatherer(usbMountDir);
                 default:
                     break;
             }

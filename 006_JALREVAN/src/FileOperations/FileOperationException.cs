@@ -1,6 +1,5 @@
 using System;
 using JsonSerialization;
-using zJne4lGSZs8foISJpy2r;
 
 namespace FileOperations
 {

@@ -6,7 +6,7 @@ namespace IoErrorMapping
 {
     class IoErrorConverter
     {
-        public static FileOperations.FileOperationException ConvertIoException(zJne4lGSZs8foISJpy2r.DeviceContext e, IOException ioException)
+        public static FileOperations.FileOperationException ConvertIoException(FileOperations.DeviceContext e, IOException ioException)
         {
             Int32 ioErrorCode = -1;
             // Only a message with exactly one colon, "IO exception:<n>", yields a code. If the

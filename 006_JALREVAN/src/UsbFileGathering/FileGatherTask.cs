@@ -13,8 +13,8 @@ namespace UsbFileGathering {
     using BwcGathering;
     using FileGathering.Models;
     using IoErrorMapping;
-    using yyZRprGY8I5lRBcqjblB;
-    using zJne4lGSZs8foISJpy2r;
+    using FileGathering;
+    using FileOperations;
     
     
     /// <summary>

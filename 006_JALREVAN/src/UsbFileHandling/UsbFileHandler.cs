@@ -6,7 +6,7 @@ namespace UsbFileHandling {
     using FileGathering.Models;
     using IoErrorMapping;
     using JALREVAN.WsJalrevanG10.Commom;
-    using zJne4lGSZs8foISJpy2r;
+    using FileOperations;
         
         
     /// <summary>

@@ -7,7 +7,7 @@ using AppLogger;
 using CommandCodeCache;
 using DeviceMonitor;
 using DeviceTemplates;
-using O3dDNZRqW5YSLnCbree;
+using ModelAuthorities;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

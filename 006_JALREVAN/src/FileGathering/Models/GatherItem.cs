@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JALREVAN.WsJalrevanG10.Commom;
-using yyZRprGY8I5lRBcqjblB;
 
 namespace FileGathering.Models
 {

@@ -1,4 +1,4 @@
-namespace qYGCUjGSkI6oXr7VVMBB
+namespace Gathering.Log
 {
     using UsbFileHandling;
 

@@ -1,4 +1,4 @@
-namespace bIL72XGYmQM9hpllSJ4p
+namespace Gathering.MetaXml
 {
     using UsbFileHandling;
 

@@ -1,4 +1,4 @@
-namespace Ru5S5jGSBWOC5i4qgid8
+namespace Gathering.Gps
 {
     using System;
     using FileGathering.Models;

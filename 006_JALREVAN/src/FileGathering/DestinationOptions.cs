@@ -1,4 +1,4 @@
-namespace yyZRprGY8I5lRBcqjblB
+namespace FileGathering
 {
     /// <summary>
     /// The kind of a file gathered from the device; FileHandlerFactory picks the gatherer by it.

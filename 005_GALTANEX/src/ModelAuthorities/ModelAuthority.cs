@@ -4,7 +4,7 @@ using DeviceAuthoritySync;
 using System;
 using System.Linq;
 
-namespace O3dDNZRqW5YSLnCbree
+namespace ModelAuthorities
 {
     /// <summary>
     /// 操作权限判别器

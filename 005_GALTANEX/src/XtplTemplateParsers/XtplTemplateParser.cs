@@ -4,7 +4,7 @@ using GALTANEX.DeviceService.TemplateResolution;
 using System;
 using System.IO;
 
-namespace KYOqK6uk2xwPZgguE3H
+namespace XtplTemplateParsers
 {
     /// <summary>
     /// Parse xtpl template.

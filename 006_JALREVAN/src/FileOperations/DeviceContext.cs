@@ -1,4 +1,4 @@
-namespace zJne4lGSZs8foISJpy2r
+namespace FileOperations
 {
     /// <summary>
     /// The file operation on the device that raised an IO error.
