@@ -39,27 +39,27 @@ namespace TemplateParsing
 
             // Each call extracts into its own GUID-named folder under
             // DifferentTemplate.FolderPath, so concurrent parses do not collide.
-            var taskName = Path.Combine(DifferentTemplate.FolderPath, Guid.NewGuid().ToString());
-            FileHelper.EnsureDirectory(taskName);
+            var tempFolderPath = Path.Combine(DifferentTemplate.FolderPath, Guid.NewGuid().ToString());
+            FileHelper.EnsureDirectory(tempFolderPath);
             try
             {
                 using (ZipFile zip = new ZipFile(templatePath))
                 {
-                    zip.ExtractAll(taskName, ExtractExistingFileAction.OverwriteSilently);
+                    zip.ExtractAll(tempFolderPath, ExtractExistingFileAction.OverwriteSilently);
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.LogError(string.Format("[ParseTemplate] Unzip {1} failed, Delete temp folder:{0}", taskName, templatePath));
+                LogHelper.LogError(string.Format("[ParseTemplate] Unzip {1} failed, Delete temp folder:{0}", tempFolderPath, templatePath));
                 // The partly extracted folder is removed before rethrowing, because the finally
                 // below only covers the later block.
-                FileHelper.DeleteFolder(taskName, true);
+                FileHelper.DeleteFolder(tempFolderPath, true);
                 throw new JALREVANConfigException(string.Format("UnZipFile {1} failed:{0}", ex.Message, templatePath));
             }
 
             try
             {
-                var paths = IO.Directory.GetFiles(taskName).ToList();
+                var paths = IO.Directory.GetFiles(tempFolderPath).ToList();
                 if (paths == null || paths.Count==0)
                 {
                     throw new JALREVANConfigException(string.Format("DTPL template:{0} is empty",templatePath));
@@ -84,7 +84,7 @@ namespace TemplateParsing
             {
                 // The temp folder is removed whether the AP file was read or an exception was
                 // thrown.
-                FileHelper.DeleteFolder(taskName, true);
+                FileHelper.DeleteFolder(tempFolderPath, true);
             }
         }
 
@@ -121,11 +121,11 @@ namespace TemplateParsing
            
             // The AP file is written into its own GUID-named folder under FolderPath, so
             // concurrent saves do not write the same file.
-            var taskName = Path.Combine(DifferentTemplate.FolderPath, Guid.NewGuid().ToString());
-            FileHelper.EnsureDirectory(taskName);
+            var tempFolderPath = Path.Combine(DifferentTemplate.FolderPath, Guid.NewGuid().ToString());
+            FileHelper.EnsureDirectory(tempFolderPath);
             try
             {
-                var apPath = Path.Combine(taskName, apFileName);
+                var apPath = Path.Combine(tempFolderPath, apFileName);
                 GALTANEX.DeviceService.Configs.APXmlData.SaveApXmlData(diffTemplate.DBParams, apPath);
             
                 // The package is rebuilt holding just the AP file.
@@ -133,7 +133,7 @@ namespace TemplateParsing
             }
             finally
             {
-                FileHelper.DeleteFolder(taskName, true);
+                FileHelper.DeleteFolder(tempFolderPath, true);
             }
   
             return templatePath;
