@@ -19,6 +19,14 @@ namespace SyvaZa
             }
         }
 
+        /// <summary>
+        /// Frees the native command block once the object is collected.
+        /// </summary>
+        unsafe ~CQueryCommandClr()
+        {
+            Module1.delete(m_commad);
+        }
+
         public unsafe int GetQuerryResult(sbyte[] resultBuff)
         {
             // Clearing the buffer first means bytes past the returned length read as zero.

@@ -45,13 +45,13 @@ namespace FileSystemHelpers
         /// <param name="desPath"></param>
         internal static void MoveFiles(string sourcePath, string desPath)
         {
-            // This is a copy followed by deletion of each source file; subfolders are not moved.
+            // This is a copy followed by deletion of each copied source file; subfolders are not moved.
             CopyFiles(sourcePath, desPath, true);
         }
 
         /// <summary>
         /// Copies only the top-level files; an existing destination file is never overwritten, and
-        /// with isRemove the source file is still deleted.
+        /// with isRemove only a copied source file is deleted.
         /// </summary>
         internal static void CopyFiles(string sourcePath, string desPath,bool isRemove = false)
         {
@@ -79,11 +79,11 @@ namespace FileSystemHelpers
                     if (!File.Exists(desFilePath))
                     {
                         File.Copy(sourceFilePath, Path.Combine(desPath, new FileInfo(sourceFilePath).Name));
-                    }
 
-                    if (isRemove)
-                    {
-                        File.Delete(sourceFilePath);
+                        if (isRemove)
+                        {
+                            File.Delete(sourceFilePath);
+                        }
                     }
                 }                
             }

@@ -29,6 +29,10 @@ namespace JALREVAN.Controls.Controls
             // One tick per second. The timer starts as soon as the control is constructed.
             aTimer.Interval = 1000;
             aTimer.Start();
+            // Off the screen the timer stops, so it no longer keeps the control alive; back on the
+            // screen it runs again.
+            Loaded += (sender, e) => aTimer.Start();
+            Unloaded += (sender, e) => aTimer.Stop();
         }
 
         public bool IsAutoSetTime

@@ -46,8 +46,9 @@ namespace JALREVAN.Plug.PushAPN.UI.Converters
         }
 
         /// <summary>
-        /// Rebuilds the text by position: a mask character at index i is taken from the stored text
-        /// at index i, and any other character is kept as typed.
+        /// Rebuilds the text by position: a mask character before the first typed character is
+        /// taken from the start of the stored text, one after it from the stored text's end, and
+        /// any other character is kept as typed. So "a***" over "xyz" gives "axyz".
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -55,14 +56,16 @@ namespace JALREVAN.Plug.PushAPN.UI.Converters
             if (value != null)
             {
                 string strTemp = value.ToString();
+                bool typedBefore = false;
                 for (int i = 0; i < strTemp.Length; i++)
                 {
-                    // Indexes the stored text by the edited string's position, so edited text
-                    // longer than the stored text has no stored character at the later positions.
                     if (strTemp.ElementAt<char>(i) == replaceChar)
-                        result += realWord.ElementAt<char>(i);
+                        result += realWord.ElementAt<char>(typedBefore ? realWord.Length - (strTemp.Length - i) : i);
                     else
+                    {
+                        typedBefore = true;
                         result += strTemp.ElementAt<char>(i);
+                    }
                 }
             }
             return result;

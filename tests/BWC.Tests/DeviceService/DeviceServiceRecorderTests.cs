@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using BWC.Tests.Support;
@@ -110,6 +111,13 @@ namespace BWC.Tests.DeviceService
             {
                 File.Delete(store);
             }
+            // a record the older Devices folder beside the program holds under a name the store has too stays there
+            string legacy = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", "Z550001_Z550001.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(legacy));
+            Directory.CreateDirectory(Path.GetDirectoryName(store));
+            File.WriteAllText(legacy, "legacy");
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(store), "Z550001_Z550001.xml"), "current");
+            typeof(Service).Assembly.GetType("App.DeviceStorage.DeviceStore").GetField("storageDirectory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // a firmware whose seventh field starts with 05 takes the extended MSDC command
             Plug(new[] { "G550001", Gc550, "V1.0.02.079.00.A0.0501", "battery=64" });
 
@@ -121,6 +129,7 @@ namespace BWC.Tests.DeviceService
             Assert.Equal(DeviceMode.DiskMode, device.DeviceMode);
             Assert.Equal(OnRecorder("G550001", "disk"), device.DiskVolumePhysicalPath);
             Assert.True(File.Exists(store));
+            Assert.Equal("legacy", File.ReadAllText(legacy));
             Assert.Equal(64, _service.GetBatteryEnergy("G550001"));
             Assert.Equal(1024, _service.GetTFCardCapacity("G550001"));
             Assert.Contains("battery", VendorLog("G550001"));
