@@ -198,7 +198,8 @@ namespace BWC.Tests.WsJalrevan
             Assert.Equal("firmware", File.ReadAllText(_fixture.Devices.Recorders.DiskFile("W100006", "W1_V1.0.01.bin")));
             Assert.False(File.Exists(_fixture.Devices.Recorders.DiskFile("W100006", "other.txt")));
             Assert.True(WaitFor(() => _fixture.VendorLog("W100006").Contains("reboot")));
-            Assert.Contains("mode=setting", _fixture.State("W100006"));
+            // the recorder logs the reboot before it rewrites its state
+            Assert.True(WaitFor(() => _fixture.State("W100006").Contains("mode=setting")));
         }
 
         [Fact]
